@@ -1,0 +1,9 @@
+namespace Rhythm
+{
+    /// <summary>
+    /// Has no members; instances carry no state.
+    /// </summary>
+    public class VoidType
+    {
+    }
+}

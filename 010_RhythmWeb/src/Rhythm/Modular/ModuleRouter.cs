@@ -1,0 +1,79 @@
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Rhythm.Modular
+{
+    public class ModuleRouter : RouteBase
+    {
+        /// <summary>
+        /// Must be assigned before the first request is routed, because OnRouteMatched calls it
+        /// without a null check.
+        /// </summary>
+        public static ModuleControllerFactory controllerFactory;
+
+        private readonly IRouter target;
+
+        public ModuleRouter(
+            IRouter target,
+            string routeName,
+            string routeTemplate,
+            RouteValueDictionary defaults,
+            IDictionary<string, object> constraints,
+            RouteValueDictionary dataTokens,
+            IInlineConstraintResolver inlineConstraintResolver)
+        : base(routeTemplate, routeName, inlineConstraintResolver, defaults, constraints, dataTokens)
+        {
+            if (target == null)
+            {
+                throw new ArgumentNullException(nameof(target));
+            }
+            this.target = target;
+        }
+        protected override Task OnRouteMatched(RouteContext context)
+        {
+            var type = controllerFactory.GetControllerType(context);
+            // When no module controller matches, the request goes to the target with its route
+            // data untouched.
+            if (type == null)
+            {
+                return target.RouteAsync(context);
+            }
+
+            var old = context.RouteData;
+
+            string moduleName = type.Assembly.GetName().Name;
+
+            old.Values["module"] = moduleName;
+            // These writes go into the original values, so they stay after the finally block puts
+            // the old route data back. For example, module "Shop" and area "Admin" become
+            // "Shop/Web/Admin/View".
+            old.Values["area"] = string.Format("{0}/Web/{1}/View", moduleName, old.Values["area"]);
+
+            var newRouteData = new RouteData(old);
+            newRouteData.Routers.Add(target);
+
+            try
+            {
+                context.RouteData = newRouteData;
+                return target.RouteAsync(context);
+            }
+            finally
+            {
+                context.RouteData = old;
+            }
+
+
+        }
+
+        protected override VirtualPathData OnVirtualPathGenerated(VirtualPathContext context)
+        {
+
+            // The generated path is always the current request path and ignores the supplied route
+            // values.
+            return new VirtualPathData(this, context.HttpContext.Request.Path);
+        }
+    }
+}

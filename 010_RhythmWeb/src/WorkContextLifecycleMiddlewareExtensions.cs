@@ -1,0 +1,18 @@
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Utils;
+
+namespace Rhythm.Web
+{
+    public static class WorkContextLifecycleMiddlewareExtensions
+    {
+        /// <summary>
+        /// Adds WorkContextLifecycleMiddleware to the pipeline. Its position decides which later
+        /// components run inside it.
+        /// </summary>
+        public static IApplicationBuilder UseWorkContextLifecycleMiddleware(this IApplicationBuilder builder)
+        {
+            return builder.UseMiddleware<WorkContextLifecycleMiddleware>();
+        }
+    }
+}
