@@ -2,7 +2,7 @@ using Microsoft.AspNetCore.Http;
 
 namespace Rhythm
 {
-    public static class WorkContextExtensions
+    public static partial class WorkContextExtensions
     {
         public static WorkContext WorkContext(this HttpContext context)
         {

@@ -3,7 +3,7 @@ using NHibernate.Impl;
 using NHibernate.Util;
 using Rhythm.Data.Linq;
 using Rhythm.Debugging;
-using Rhythm.Utils;
+using static Rhythm.Utils;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -19,7 +19,7 @@ using Rhythm.Data;
 using Rhythm.Data.Linq;
 using Rhythm.Globalization;
 using Rhythm.Logging;
-using Rhythm.Utils;
+using static Rhythm.Utils;
 
 namespace Rhythm
 {

@@ -2,7 +2,7 @@ using System;
 
 namespace Rhythm
 {
-    public static class WorkContextExtensions
+    public static partial class WorkContextExtensions
     {
         public static string PrincipalId(this IContext context)
         {

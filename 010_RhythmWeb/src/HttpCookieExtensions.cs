@@ -1,5 +1,5 @@
 using System.Net;
-using Utils;
+using static Rhythm.Utils;
 namespace Rhythm.Web
 {
     public static class HttpCookieExtensions

@@ -2,7 +2,7 @@ using Microsoft.Extensions.Primitives;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Microsoft.AspNetCore.Http;
 using System;
-using Utils;
+using static Rhythm.Utils;
 
 namespace Rhythm.Web
 {

@@ -1,6 +1,6 @@
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
-using Utils;
+using static Rhythm.Utils;
 
 namespace Rhythm.Web
 {

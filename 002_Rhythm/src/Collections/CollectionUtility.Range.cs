@@ -2,6 +2,7 @@ using Rhythm.Collections.Specialized;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhythm.Collections
 {

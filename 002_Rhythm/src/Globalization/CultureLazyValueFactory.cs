@@ -47,7 +47,7 @@ namespace Rhythm.Globalization
             var defaultCulture = this.DisabledWithDefaultCulture;
             if (defaultCulture != null)
             {
-                return new ConstantLazyValue<Culture>(defaultCulture, canSetValue: true);
+                return new ConstantLazyValue<Culture>(defaultCulture, allowSet: true);
             }
             return new CultureLazyValue(context, localizationManager, globalLocalizationType);
         }

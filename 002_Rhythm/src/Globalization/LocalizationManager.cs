@@ -169,7 +169,7 @@ namespace Rhythm.Globalization
             if (!this.map.TryGetValue(type.Assembly, out cultureLocalizationMap) || cultureLocalizationMap == null)
             {
                 //没有找到程序集对应的本地化环境
-                localization = this.FindParent(type, culture, this.map);
+                localization = FindParent(type, culture, this.map);
                 return localization != null;
             }
 
@@ -177,7 +177,7 @@ namespace Rhythm.Globalization
             if (!cultureLocalizationMap.TryGetValue(culture, out typeLocalizationMap) || typeLocalizationMap == null)
             {
                 //没有找到语言对应的本地化环境
-                localization = this.FindParent(type, culture, this.map);
+                localization = FindParent(type, culture, this.map);
                 return localization != null;
             }
             var temp = type;

@@ -17,7 +17,7 @@ namespace Rhythm.Data {
         }
 
         public DependencyManager<object> DependencyManager { get; private set; }
-        public Configuration Configuration { get; set; }
+        public NHibernate.Cfg.Configuration Configuration { get; set; }
         public NHibernate.ISessionFactory SessionFactory { get; set; }
         public ISessionLazyFactory SessionLazyFactory { get; set; }
         public ITransactionFactory TransactionFactory { get; set; }

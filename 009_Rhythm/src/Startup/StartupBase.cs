@@ -57,7 +57,7 @@ namespace Rhythm.Startup
         /// </summary>
 		public virtual IServiceProvider ConfigureServices(IServiceCollection services)
 		{
-			Console.Out.WriteLineAsync("Configure services...");
+			System.Console.Out.WriteLineAsync("Configure services...");
 			var builder = services
 				 .AddMvc(options =>
 				 {
@@ -121,7 +121,7 @@ namespace Rhythm.Startup
 		public virtual void Configure(IApplicationBuilder app, IApplicationLifetime applicationLifetime)
 		{
 			var env = this.Environment;
-			Console.Out.WriteLineAsync("Configure application...");
+			System.Console.Out.WriteLineAsync("Configure application...");
 			// Shutdown publishes ApplicationShutdownCommand when the host stops.
 			applicationLifetime.ApplicationStopping.Register(this.OnShutdown);
 			OnConfigure(app);
@@ -133,7 +133,7 @@ namespace Rhythm.Startup
 			{
 				// Throws any pre-start failure here, before middleware is added.
 				ApplicationStartup.RaiseStartup(wc, startupArgument);
-				Console.Out.WriteLineAsync("Application startup processed...");
+				System.Console.Out.WriteLineAsync("Application startup processed...");
 
 				app.UseWorkContextLifecycleMiddleware();
 				// Unit tests skip CORS and MVC routing.
@@ -191,7 +191,7 @@ namespace Rhythm.Startup
 
 		protected virtual void OnShutdown()
 		{
-			Console.Out.WriteLineAsync("Shutdown application...");
+			System.Console.Out.WriteLineAsync("Shutdown application...");
 			if (Rhythm.EventSourcing.CommandBus.Default != null)
 			{
 				var e = new ApplicationShutdownCommand();

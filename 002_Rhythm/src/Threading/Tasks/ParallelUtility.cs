@@ -17,7 +17,7 @@ namespace Rhythm.Threading.Tasks
         public static IList<IEnumerator<TItem>> GetPartitions<TItem>(IList<TItem> items, int? partitionCount = null) 
         {
             int itemCount = items.Count();
-            int processorCount = Environment.ProcessorCount;
+            int processorCount = System.Environment.ProcessorCount;
             int count = partitionCount ?? ((itemCount > processorCount) ? processorCount : itemCount);
             return Partitioner.Create<TItem>(items).GetPartitions(count);
         }
@@ -187,7 +187,7 @@ namespace Rhythm.Threading.Tasks
 
         public static int GetPartitionCount(int itemCount, int? partitionCount = null)
         {
-            int processorCount = Environment.ProcessorCount;
+            int processorCount = System.Environment.ProcessorCount;
             // Without an explicit partitionCount, the result is the smaller of the item count and
             // the processor count.
             return partitionCount ?? (itemCount > processorCount && itemCount > 1 ? processorCount : itemCount);

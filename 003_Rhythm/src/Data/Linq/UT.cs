@@ -7,7 +7,7 @@ using System.Linq.Expressions;
 
 
 
-using Utils;
+using static Rhythm.Utils;
 
 namespace Rhythm.Data.Linq {
 

@@ -3,6 +3,7 @@ using Rhythm.Data.Linq;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhythm.Web.Html
 {
