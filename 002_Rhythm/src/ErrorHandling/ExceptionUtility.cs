@@ -18,7 +18,7 @@ namespace Rhythm.ErrorHandling
 		/// calls, and any AggregateException that has exactly one inner exception. An aggregate
 		/// with several inner exceptions is returned as it is.
 		/// </summary>
-		public static Exception GetException(Exception exception)
+		public static Exception GetException(this Exception exception)
 		{
 			if (exception is TargetInvocationException) return GetException(exception.InnerException);
 			if (exception is AggregateException)

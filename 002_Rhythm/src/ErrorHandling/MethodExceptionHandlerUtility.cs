@@ -70,6 +70,42 @@ namespace Rhythm.ErrorHandling
 
         #region 支持
 
+        public static void InvokeWithTarget<TTarget>(this IExceptionManager exceptionManager, TTarget target, Action func)
+        {
+            if (exceptionManager == null)
+                throw new ArgumentNullException(@"exceptionManager");
+            else if (TypeTable<TTarget>.Type.IsClass && object.ReferenceEquals(target, null))
+                throw new ArgumentNullException(@"target");
+            exceptionManager.Invoke(target, func);
+        }
+
+        public static void InvokeWithTarget<TTarget, TArg1>(this IExceptionManager exceptionManager, TTarget target, Action<TArg1> func, TArg1 arg1)
+        {
+            if (exceptionManager == null)
+                throw new ArgumentNullException(@"exceptionManager");
+            else if (TypeTable<TTarget>.Type.IsClass && object.ReferenceEquals(target, null))
+                throw new ArgumentNullException(@"target");
+            exceptionManager.Invoke(target, func, arg1);
+        }
+
+        public static TReturn InvokeWithTarget<TTarget, TReturn>(this IExceptionManager exceptionManager, TTarget target, Func<TReturn> func)
+        {
+            if (exceptionManager == null)
+                throw new ArgumentNullException(@"exceptionManager");
+            else if (TypeTable<TTarget>.Type.IsClass && object.ReferenceEquals(target, null))
+                throw new ArgumentNullException(@"target");
+            return (TReturn)exceptionManager.Invoke(target, func);
+        }
+
+        public static TReturn InvokeWithTarget<TTarget, TArg1, TReturn>(this IExceptionManager exceptionManager, TTarget target, Func<TArg1, TReturn> func, TArg1 arg1)
+        {
+            if (exceptionManager == null)
+                throw new ArgumentNullException(@"exceptionManager");
+            else if (TypeTable<TTarget>.Type.IsClass && object.ReferenceEquals(target, null))
+                throw new ArgumentNullException(@"target");
+            return (TReturn)exceptionManager.Invoke(target, func, arg1);
+        }
+
         /// <summary>
         /// 执行 ExceptionManager.Current.Invoke(target, func, arg1, arg2)
         /// </summary>

@@ -15,7 +15,6 @@ using Rhythm.IO;
 using Rhythm.Configuration;
 using Rhythm.Reflection;
 using Rhythm.ErrorHandling;
-using Rhythm.ComponentModel;
 using Rhythm.Collections;
 using Rhythm.Transforms;
 using Rhythm.Data;

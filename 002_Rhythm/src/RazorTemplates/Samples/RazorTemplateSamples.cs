@@ -25,7 +25,7 @@ namespace RazorTemplates.Samples
         {
             SimpleTemplate();
             TemplateWithCustomNamespaces();
-            Console.ReadLine();
+            System.Console.ReadLine();
         }
 
         public static void SimpleTemplate()
@@ -34,7 +34,7 @@ namespace RazorTemplates.Samples
             // to Render, so this prints "Hello world!".
             var tpl = TemplateCompilerUtility.Compile("Hello @Model.Name!");
 
-            Console.WriteLine(tpl.Render(new M1() { Name = "world" }));
+            System.Console.WriteLine(tpl.Render(new M1() { Name = "world" }));
 
             TemplateWithCustomNamespaces();
         }

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace Rhythm.Threading.Tasks
 {
-    public class ParallelUtility
+    public static class ParallelUtility
     {
         /// <summary>
         /// Unlike GetPartitionCount, this has no itemCount &gt; 1 check. It hands back Partitioner
@@ -22,7 +22,7 @@ namespace Rhythm.Threading.Tasks
             return Partitioner.Create<TItem>(items).GetPartitions(count);
         }
 
-        public static IList<Task<TResult>> PartitionExecute<TItem, TResult>(IList<TItem> items, Func<TItem, int, int, Task<TResult>> func, int? partitionCount = null)
+        public static IList<Task<TResult>> PartitionExecute<TItem, TResult>(this IList<TItem> items, Func<TItem, int, int, Task<TResult>> func, int? partitionCount = null)
         {
             int itemCount = items.Count();
             // With no items, no background tasks are started and an empty list is returned.

@@ -1,0 +1,8 @@
+namespace Rhythm.Collections.Specialized
+{
+    public enum SpecializedListType
+    {
+        List,
+        Range
+    }
+}

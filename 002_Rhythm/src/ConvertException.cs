@@ -1,0 +1,12 @@
+using System;
+
+namespace Rhythm
+{
+    [Serializable]
+    public class ConvertException : Exception
+    {
+        public ConvertException(string message) : base(message)
+        {
+        }
+    }
+}

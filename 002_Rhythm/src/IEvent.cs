@@ -1,0 +1,7 @@
+namespace Rhythm
+{
+    public interface IEvent
+    {
+        IContext Context { get; set; }
+    }
+}

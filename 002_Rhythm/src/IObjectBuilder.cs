@@ -1,0 +1,7 @@
+namespace Rhythm
+{
+    public interface IObjectBuilder<T>
+    {
+        T Build();
+    }
+}

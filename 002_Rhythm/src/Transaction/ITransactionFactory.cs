@@ -1,0 +1,11 @@
+using System.Data;
+
+namespace Rhythm.Transaction
+{
+    public interface ITransactionFactory
+    {
+        ITransaction BeginTransaction();
+
+        ITransaction BeginTransaction(IsolationLevel isolationLevel);
+    }
+}
