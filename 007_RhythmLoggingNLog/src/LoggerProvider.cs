@@ -31,7 +31,11 @@ namespace Rhythm.Logging.NLog
             // A bad config file throws here, so the initialization task faults instead of logging
             // going silently unconfigured.
             global::NLog.LogManager.ThrowConfigExceptions = true;
-            global::NLog.LogManager.Configuration = new global::NLog.Config.XmlLoggingConfiguration(GetConfigFile());
+            var configuration = new global::NLog.Config.XmlLoggingConfiguration(GetConfigFile());
+            // NLog's ${basedir} is the binary folder; the config reaches the content root's
+            // App_Data as ${var:appData}.
+            configuration.Variables["appData"] = Path.Combine(AppDomainEx.CurrentDomain.BaseDirectory, "App_Data");
+            global::NLog.LogManager.Configuration = configuration;
         }
         public static void SetLogCallsite(global::NLog.LogEventInfo logEvent)
         {
