@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Rhythm.Text.Templating
 {
@@ -13,7 +14,15 @@ namespace Rhythm.Text.Templating
 
         public static ITemplateRender<TModel> Compile<TBaseType, TModel>(TemplateDef rz) where TBaseType : TemplateBase<TModel>, new()
         {
-            return null;
+            if (rz == null)
+                throw new ArgumentNullException(nameof(rz));
+            if (rz.Code == null)
+                throw new ArgumentException("The template has no code.", nameof(rz));
+
+            var namespaces = defaultNamespaces.Concat(rz.Namespaces ?? Array.Empty<string>());
+            var assemblies = defaultAssemblies.Concat(rz.Assemblies ?? Array.Empty<string>());
+
+            return CreateDefault<TBaseType>().Compile<TModel>(GetCode(rz.Code.Content), namespaces, assemblies, rz);
         }
 
         private static string[] defaultNamespaces = new string[] { };
@@ -34,7 +43,7 @@ namespace Rhythm.Text.Templating
         private static TemplateDescription<TTemplate> CreateDefault<TTemplate>()
             where TTemplate : TemplateBase, new()
         {
-            return null;
+            return TemplateCompilerUtility.WithBaseType<TTemplate>(OnInit);
         }
 
         private static void OnInit<TTemplate>(TTemplate tpl)
