@@ -21,7 +21,7 @@ namespace Rhythm
             // IoC.
             var ioc = context?.GetIgnoreNull<Rhythm.IoC>();
             ioc = ioc ?? IoC.Default;
-            var lazyFactory = ioc.Resolve<HybridSessionLazyFactory>();
+            var lazyFactory = ioc.Resolve<ThreadStaticSessionLazyFactory>();
             return lazyFactory.Create(context);
         }
         /// <summary>
@@ -45,7 +45,7 @@ namespace Rhythm
         {
             var ioc = context?.GetIgnoreNull<Rhythm.IoC>();
             ioc = ioc ?? IoC.Default;
-            var lazyFactory = ioc.Resolve<HybridSessionLazyFactory>();
+            var lazyFactory = ioc.Resolve<ThreadStaticSessionLazyFactory>();
             return lazyFactory.Create(context);
         }
 
@@ -70,7 +70,7 @@ namespace Rhythm
             var ioc = IoC.Default;
             // The result flag is ignored. Whichever lazy value comes back, whether new or
             // existing, is returned for the caller to dispose.
-            ioc.Resolve<HybridSessionLazyFactory>().TryGetOrCreate(workContext, out var lazyValue);
+            ioc.Resolve<ThreadStaticSessionLazyFactory>().TryGetOrCreate(workContext, out var lazyValue);
             return lazyValue;
         }
         /// <summary>

@@ -198,10 +198,10 @@ namespace Rhythm
         {
             if (current == null)
             {
-                if (current!.isDisposed)
-                   throw new ObjectDisposedException("ThreadStaticSessionLazyFactory thread local session has already disposed yet");
                 throw new ContextSessionException("ThreadStaticSessionLazyFactory thread local session not initialized, you should call Create(IContext) first.");
             }
+            if (current.isDisposed)
+                throw new ObjectDisposedException("ThreadStaticSessionLazyFactory thread local session has already disposed yet");
             return current.value;
         }
         /// <summary>

@@ -7,5 +7,4 @@ namespace Rhythm.ViewEngines.Razor { }
 namespace Rhythm.Security.Management { }
 namespace Rhythm.Services { }
 namespace Rhythm.Data.Configuration { }
-namespace Rhythm.Data.Event { }
 namespace Rhythm.Threading { }

@@ -99,9 +99,19 @@ namespace Rhythm.Context
             return null;
         }
 
+        /// <summary>
+        /// Adds a factory for T to this context alone; the first one added for a type is kept.
+        /// </summary>
         public void Add<T>(ILazyValueFactory<T> provider)
         {
+            if (factories == null)
+            {
+                factories = new Dictionary<Type, ILazyValueFactory>();
+            }
+            factories.TryAdd(TypeTable<T>.Type, provider);
         }
+
+        private Dictionary<Type, ILazyValueFactory> factories;
 
         private bool TryGetValue<TKey, TValue>(Dictionary<TKey, ContextValueEntry> dic, TKey key, out TValue value)
         {
@@ -115,8 +125,7 @@ namespace Rhythm.Context
         }
 
         /// <summary>
-        /// Throws ObjectDisposedException after disposal. Succeeds only when a factory for TValue
-        /// resolves. An entry not yet created is replaced by a newly created value, a created entry
+        /// Throws ObjectDisposedException after disposal. An entry not yet created is replaced by a newly created value, a created entry
         /// is returned as is, and a missing key gets a new value stored under it.
         /// </summary>
         private bool TryGet<TKey, TValue>(Dictionary<TKey, ContextValueEntry> dic, TKey key, out ILazyValue<TValue> value)
@@ -127,7 +136,12 @@ namespace Rhythm.Context
             }
 
             var exist = dic.TryGetValue(key, out ContextValueEntry entry);
-            if (_dependency.TryResolve<ILazyValueFactory<TValue>>(out var provider))
+            ILazyValueFactory<TValue> provider = null;
+            if (factories != null && factories.TryGetValue(TypeTable<TValue>.Type, out var added))
+            {
+                provider = (ILazyValueFactory<TValue>)added;
+            }
+            if (provider != null || _dependency.TryResolve<ILazyValueFactory<TValue>>(out provider))
             {
                 if (exist)
                 {
@@ -152,6 +166,12 @@ namespace Rhythm.Context
                     return true;
                 }
             };
+            // A value set on this context without a factory is returned as it is.
+            if (exist)
+            {
+                value = (ILazyValue<TValue>)entry.Value;
+                return true;
+            }
             value = null;
             return false;
         }

@@ -8,7 +8,6 @@ using NHibernate.Event;
 using NHibernate.Linq;
 using Rhythm.Context;
 using Rhythm.Data;
-using Rhythm.Data.Event;
 using Rhythm.Data.Linq;
 using Rhythm.Depedency;
 using Rhythm.Diagnostics.Trace;
@@ -433,11 +432,11 @@ namespace Rhythm.Data
 
             database.SessionLazyFactory = sessionLazyFactory;
 
-            var hybridSessionLazyFactory = new HybridSessionLazyFactory(sessionFactory, databaseName);
+            var hybridSessionLazyFactory = new ThreadStaticSessionLazyFactory(sessionFactory, databaseName);
 
             dependencyManager.RegisterNamed
                                     (
-                                        typeof(HybridSessionLazyFactory),
+                                        typeof(ThreadStaticSessionLazyFactory),
                                         databaseName,
                                         hybridSessionLazyFactory
                                     );
@@ -494,6 +493,6 @@ namespace Rhythm.Data
         /// databases are initialized.
         /// </summary>
         public static Func<ISessionFactory, string, ISessionLazyFactory> CreateSessionLazyValueFactory
-            = (sessionFactory, dbName) => new DefaultSessionLazyFactory(sessionFactory, dbName);
+            = (sessionFactory, dbName) => new WorkContextSessionLazyFactory(sessionFactory, dbName);
     }
 }

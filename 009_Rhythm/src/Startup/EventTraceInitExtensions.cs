@@ -20,6 +20,11 @@ namespace Rhythm.Startup
 			return context.BeginTrace(evt);
 		}
 
+		public static void ExecuteRegistration<TComponent>(this ITraceFactory context, ComponentAggregateRegistration<TComponent> aggregate, IoC dependency)
+		{
+			ExecuteRegistration<TComponent, int>(context, aggregate, dependency, null);
+		}
+
 		public static void ExecuteRegistration<TComponent>(this ITraceFactory context, ComponentAggregateRegistration<TComponent> aggregate, IoC dependency, Action<RegistrationResult<TComponent>> handler)
 		{
 			ExecuteRegistration<TComponent, int>(context, aggregate, dependency, handler);

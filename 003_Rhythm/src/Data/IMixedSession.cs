@@ -1,0 +1,6 @@
+namespace Rhythm.Data
+{
+    public interface IMixedSession : NHibernate.ISession, NHibernate.IStatelessSession
+    {
+    }
+}
