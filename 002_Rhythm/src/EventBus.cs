@@ -18,7 +18,10 @@ namespace Rhythm
         {
         }
 
-        public static EventBus Default { get; set; }
+        /// <summary>
+        /// Shared instance, created when the class is first used, on IoC.Default.
+        /// </summary>
+        public static EventBus Default { get; set; } = new EventBus();
 
         public void Subscribe<TEvent>(Action<TEvent> eventHandler)
         {

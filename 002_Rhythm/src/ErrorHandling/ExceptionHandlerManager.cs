@@ -59,7 +59,7 @@ namespace Rhythm.ErrorHandling
             for (int i = 0; i < methodHandlers.Count; i++)
             {
                 var info = methodHandlers[i];
-                if (info.Method == method && (target == null || info.TargetType.IsInstanceOfType(target)))
+                if (info.Method.MethodHandle == method.MethodHandle && (target == null || info.TargetType.IsInstanceOfType(target)))
                 {
                     var context = new ExceptionContext { Exception = exception };
                     var result = info.Handler(context, target, args);

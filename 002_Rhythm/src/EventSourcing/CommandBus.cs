@@ -205,6 +205,15 @@ namespace Rhythm.EventSourcing
             return this.DispatchCommandAsync<TCommand, TInput, TOutput>(command, context, parentTrace, null);
         }
 
+        /// <summary>
+        /// The context is also the trace factory of the command's trace.
+        /// </summary>
+        public TOutput Dispatch<TCommand, TInput, TOutput>(TCommand command, IContext context)
+            where TCommand : ICommand<TInput, TOutput>
+        {
+            return Dispatch<TCommand, TInput, TOutput>(command, context, context);
+        }
+
         public TOutput Dispatch<TCommand, TInput, TOutput>(TCommand command, IContext context, Rhythm.Diagnostics.Trace.ITraceFactory traceFactory)
             where TCommand : ICommand<TInput, TOutput>
         {
