@@ -116,7 +116,7 @@ namespace Rhythm.Globalization
         /// <returns></returns>
         public string L(Culture culture, string key)
         {
-            return localizationProvider.Localize(key);
+            return localizationProvider.Localize(culture, key);
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace Rhythm.Globalization
         /// <returns>本地化文本</returns>
         public string L(Culture culture, string key, params object[] args)
         {
-            return localizationProvider.Localize(key, args);
+            return localizationProvider.Localize(culture, key, args);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -135,6 +136,12 @@ namespace Rhythm.Globalization
         public bool Has(Culture culture, Type type)
         {
             Localization localization;
+            // Every type derives from object, so object has a culture that any module has texts for.
+            if (type == typeof(object))
+            {
+                Wait();
+                return this.map != null && this.map.Values.Any(m => m.ContainsKey(culture));
+            }
             return this.TryResolve(culture, type, out localization);
         }
 

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.Serialization.Formatters;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Rhythm.Context;
 using Rhythm.Globalization.Templating;
 using Rhythm.IO;
 using Rhythm.Logging;
@@ -32,22 +33,24 @@ namespace Rhythm.Globalization
                 throw new ArgumentNullException(nameof(lm));
             }
 
+            // Every context gets its culture from the request, among the languages any module has
+            // (typeof(object)); registered once, so a reload keeps it.
+            if (!ContextDependencyManager.Default.HasComponent<ILazyValueFactory<Culture>>())
+                ContextDependencyManager.Default.Register<Culture>(new CultureLazyValueFactory(lm, typeof(object)));
+
             logger = Log.For<LocalizationManager>();
+            // Registered before the parse starts, which reads the factory map.
+            lm.RegisterLocalizationHandlerFactory<TemplateLocalizationDef>(def => new TemplateLocalizationHandler(def));
             Task<Dictionary<Assembly, Dictionary<Culture, Dictionary<Type, Localization>>>> task = Task.Factory
                 .StartNew(() =>
                 {
-                    // The scan and parse run on a thread-pool task; the factory map is read when
-                    // the lambda runs, so factories registered afterwards may or may not be seen.
+                    // The scan and parse run on a thread-pool task.
                     return LocalizationManager.Parse(Scan(), lm.fastlocalizationHandlerFactoryMap);
                 });
 
             // Resolve calls block until this task finishes, so the manager must be handed the task
             // before any lookup.
             lm.InitializeAsync(task);
-
-            // The template factory is registered after the task starts, so the parse may run with
-            // a map that lacks it.
-            lm.RegisterLocalizationHandlerFactory<TemplateLocalizationDef>(def => new TemplateLocalizationHandler(def));
 
             return task;
         }

@@ -112,7 +112,8 @@ namespace Rhythm.Globalization
         /// </summary>
         public static string[] GetUserLanguages(HttpRequest request)
         {
-            var langs = request.Headers["Accept-Language"];
+            // ASP.NET Core gives the header as one comma-joined value: "zh-CN,en;q=0.8".
+            var langs = request.Headers["Accept-Language"].ToString().Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 
             var request_lang = request.Query["!lang"];
             if (!string.IsNullOrEmpty(request_lang))
