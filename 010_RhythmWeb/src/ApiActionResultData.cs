@@ -32,6 +32,7 @@ namespace Rhythm.Web
         /// <summary>
         /// 验证后的模型相关信息
         /// </summary>
+        [Newtonsoft.Json.JsonConverter(typeof(ModelStateJsonConverter))]
         public ModelStateDictionary ModelState { get; set; }
 
         //

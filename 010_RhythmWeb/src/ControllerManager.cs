@@ -3,7 +3,6 @@ using Castle.Windsor;
 using Microsoft.AspNetCore;
 using Microsoft.AspNetCore.Mvc;
 using Rhythm.ErrorHandling;
-using Rhythm.Log.Landa;
 using Rhythm.Modular;
 using Rhythm.Reflection;
 using Rhythm.Transaction;

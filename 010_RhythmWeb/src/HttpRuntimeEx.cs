@@ -5,7 +5,8 @@ namespace Rhythm.Web
 {
     public class HttpRuntimeEx
     {
-        private string webRoot;
+        // The site root until a host sets its own; "~/a" then maps to "/a".
+        private string webRoot = "/";
         private string appDomainAppVirtualPath;
         /// <summary>
         /// The path utilities copy WebRoot from this instance into their static fields. It must be

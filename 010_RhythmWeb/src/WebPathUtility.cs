@@ -15,7 +15,7 @@ namespace Rhythm.Web
         /// Same rules as VirtualPathUtility.MapWebRoot: "~/" and "Attachments/" paths get WebRoot,
         /// other paths are unchanged, and null stays null.
         /// </summary>
-        public static string MapToWebPath(string scUrl)
+        public static string MapToWebPath(this string scUrl)
         {
             if (scUrl == null)
             {

@@ -7,6 +7,7 @@ namespace Rhythm.ErrorHandling
     /// <summary>
     /// 表示 控制器BusinessLogicLayer异常处理类
     /// </summary>
+    [Microsoft.AspNetCore.Mvc.NonController]
     public class BusinessLayerExceptionController : ExceptionHandlerManager
     {
 

@@ -4,6 +4,7 @@ namespace Rhythm.ErrorHandling
     /// <summary>
     /// 控制器 Controller 层异常处理类
     /// </summary>
+    [Microsoft.AspNetCore.Mvc.NonController]
     public class ControllerLayerExceptionController : ExceptionHandlerManager
     {
         public ControllerLayerExceptionController()

@@ -5,6 +5,7 @@ namespace Rhythm.ErrorHandling
     /// <summary>
     /// 表示数据 DataLayer 层异常处理类
     /// </summary>
+    [Microsoft.AspNetCore.Mvc.NonController]
     public class DataLayerExceptionController : ExceptionHandlerManager
     {
 

@@ -5,6 +5,7 @@ namespace Rhythm.ErrorHandling
     /// <summary>
     /// 表示视图 View 层异常处理类
     /// </summary>
+    [Microsoft.AspNetCore.Mvc.NonController]
     public class ViewLayerExceptionController : ExceptionHandlerManager
     {
 

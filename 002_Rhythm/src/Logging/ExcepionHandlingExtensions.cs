@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Rhythm.Logging;
 
 namespace Rhythm.ErrorHandling
@@ -14,6 +15,7 @@ namespace Rhythm.ErrorHandling
         private const string InvocationTraceKey = "Rhythm.ErrorHandling.InvocationTrace";
         private const string SeverityKey = "Rhythm.ErrorHandling.Severity";
         private const string ExceptionIdKey = "Rhythm.ErrorHandling.ExceptionId";
+        private const string ModelStateKey = "Rhythm.ErrorHandling.ModelState";
 
         /// <summary>
         /// Severity name stored by SetValidationSeverity.
@@ -60,6 +62,55 @@ namespace Rhythm.ErrorHandling
         {
             exception.Data[SeverityKey] = ValidationSeverity;
             return exception;
+        }
+
+        /// <summary>
+        /// The stored severity (an ExceptionSeverity or its name, as SetValidationSeverity
+        /// stores); Error when none is stored.
+        /// </summary>
+        public static ExceptionSeverity GetSeverity(this Exception exception)
+        {
+            var severity = exception.Data[SeverityKey];
+            if (severity is ExceptionSeverity value)
+            {
+                return value;
+            }
+            if (severity is string name && Enum.TryParse(name, out value))
+            {
+                return value;
+            }
+            return ExceptionSeverity.Error;
+        }
+
+        /// <summary>
+        /// The field errors the exception carries, or null. A ModelStateException carries its
+        /// message under its key; the dictionary is stored on first call.
+        /// </summary>
+        public static ModelStateDictionary GetModelState(this Exception exception)
+        {
+            var modelState = exception.Data[ModelStateKey] as ModelStateDictionary;
+            if (modelState == null && exception is ModelStateException modelStateException)
+            {
+                modelState = new ModelStateDictionary();
+                modelState.AddModelError(modelStateException.Key ?? string.Empty, modelStateException.Message);
+                exception.Data[ModelStateKey] = modelState;
+            }
+            return modelState;
+        }
+
+        /// <summary>
+        /// What the exception's Data holds, read now: id (null until one is generated), severity,
+        /// field errors and invocation trace.
+        /// </summary>
+        public static ExceptionInfo GetExtraInfo(this Exception exception)
+        {
+            return new ExceptionInfo
+            {
+                ExceptionId = exception.Data[ExceptionIdKey] as string,
+                Severity = GetSeverity(exception),
+                ModelState = GetModelState(exception),
+                InvocationTrace = GetInvocationTrace(exception),
+            };
         }
 
         /// <summary>

@@ -14,7 +14,8 @@ namespace Rhythm.Data
         {
             if (criteria.Pagination == null)
             {
-                criteria.Pagination = new Pagination(@params.start, @params.length, 1000);
+                // DataTables sends length -1 for "all rows": take the most allowed.
+                criteria.Pagination = new Pagination(@params.start, @params.length > 0 ? @params.length : 1000, 1000);
             }
             ParseOrder(info, @params, criteria);
         }

@@ -36,6 +36,40 @@ namespace Rhythm.Security.AccessControl
 
         public bool Disabled { get; set; }
 
+        /// <summary>
+        /// Lets the action run only when the controller's user has every operation; answers with
+        /// the first one missing. A controller that is not a FoundationControllerBase has no user
+        /// to check, so it is refused.
+        /// </summary>
+        public override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            if (Disabled)
+            {
+                return;
+            }
+
+            var ops = operations;
+            if (ops == null)
+            {
+                ops = new IOperation[operationTypes.Length];
+                for (int i = 0; i < ops.Length; i++)
+                {
+                    ops[i] = (IOperation)Activator.CreateInstance(operationTypes[i]);
+                }
+                operations = ops;
+            }
+
+            var controller = filterContext.Controller as FoundationControllerBase;
+            for (int i = 0; i < ops.Length; i++)
+            {
+                if (controller == null || !controller.HasAuth(ops[i]))
+                {
+                    ResponseUnAuthorization(filterContext.HttpContext, filterContext, ops[i]);
+                    return;
+                }
+            }
+        }
+
         static void ResponseUnAuthorization(HttpContext httpContext, ActionExecutingContext filterContext, IOperation operation)
         {
             if (httpContext.Request.IsAjaxRequest())

@@ -33,9 +33,8 @@ namespace Rhythm.Web.Html
         /// <param name="errorMessage">错误附加信息。</param>
         public static Func<TModel, TProperty> Raw<TModel, TProperty>(Expression<Func<TModel, TProperty>> expression, string errorMessage)
         {
-            // On Mono the expression is compiled without a PDB debug info generator; elsewhere the
-            // generator is attached so the compiled delegate carries debug information.
-            Func<TModel, TProperty> accessor = Rhythm.Runtime.IsMono ? expression.Compile() : expression.Compile(DebugInfoGenerator.CreatePdbGenerator());
+            // Compiled without a PDB debug info generator, which .NET Core does not support.
+            Func<TModel, TProperty> accessor = expression.Compile();
             // The compile cost is paid once, here. The returned delegate wraps each call so that
             // failures carry the model type and errorMessage.
             return m => Invoke<TModel, TProperty>(accessor, m, errorMessage);
@@ -70,7 +69,7 @@ namespace Rhythm.Web.Html
         /// <param name="errorMessage">错误附加信息。</param>
         public static Func<TModel, string> Output<TModel, TProperty>(Expression<Func<TModel, TProperty>> expression, string errorMessage = ErrorByExpression)
         {
-            Func<TModel, TProperty> accessor = Rhythm.Runtime.IsMono ? expression.Compile() : expression.Compile(DebugInfoGenerator.CreatePdbGenerator());
+            Func<TModel, TProperty> accessor = expression.Compile();
 
             return m =>
             {
@@ -92,7 +91,7 @@ namespace Rhythm.Web.Html
         {
             // The delegate type is not known statically, so it is kept as Delegate and called
             // through DynamicInvoke below.
-            Delegate accessor = Rhythm.Runtime.IsMono ? expression.Compile() : expression.Compile(DebugInfoGenerator.CreatePdbGenerator());
+            Delegate accessor = expression.Compile();
 
             return m =>
             {

@@ -70,10 +70,9 @@ namespace Rhythm.Modular
 
         protected override VirtualPathData OnVirtualPathGenerated(VirtualPathContext context)
         {
-
-            // The generated path is always the current request path and ignores the supplied route
-            // values.
-            return new VirtualPathData(this, context.HttpContext.Request.Path);
+            // As in Route: the target may generate the path; when it returns null (MvcRouteHandler
+            // does), RouteBase builds it from this route's template and the supplied values.
+            return target.GetVirtualPath(context);
         }
     }
 }
