@@ -16,7 +16,7 @@ namespace Rhythm
     /// </summary>
     public class WorkContext : IContext
     {
-        private static IContextProvider provider = new ThreadStaticWorkContextProvider();
+        private static IContextProvider provider = new AsyncLocalWorkContextProvider();
 
         private readonly List<ITrace> traces = new List<ITrace>();
         private readonly List<IContext> childs = new List<IContext>();
@@ -71,7 +71,7 @@ namespace Rhythm
             IContext previous = null;
             try
             {
-                previous = provider is ThreadStaticWorkContextProvider ? null : provider.Context;
+                previous = provider.Context;
             }
             catch (NotSupportedException)
             {
@@ -199,6 +199,20 @@ namespace Rhythm
                 return true;
             }
             return trace.Childs != null && trace.Childs.Any(HasTraceError);
+        }
+
+        /// <summary>
+        /// The default provider: the current context flows with the async calls made inside it.
+        /// </summary>
+        private sealed class AsyncLocalWorkContextProvider : IContextProvider
+        {
+            private static readonly System.Threading.AsyncLocal<IContext> current = new System.Threading.AsyncLocal<IContext>();
+
+            public IContext Context
+            {
+                get => current.Value;
+                set => current.Value = value;
+            }
         }
 
         public void Dispose()
