@@ -371,7 +371,7 @@ namespace Rhythm
             SetOrder(q);
             // The count runs at once, while the page rows are only queued through Future and
             // fetched when the contents are read below.
-            int total = Convert.ToInt32(countCriteria.UniqueResult(), culture);
+            int total = System.Convert.ToInt32(countCriteria.UniqueResult(), culture);
             q.SetFirstResult(skipCount).SetMaxResults(takeCount);
             var contents = q.Future<T>();
 

@@ -544,7 +544,7 @@ namespace Rhythm
 				return 0;
 			}
 
-			int count = identities.Count();
+			int count = identities.Cast<object>().Count();
 			if (count == 0)
 			{
 				return 0;
@@ -653,7 +653,7 @@ namespace Rhythm
 		/// </summary>
 		public IList<T> List(IEnumerable identities)
 		{
-			if (identities == null || identities.Count() == 0)
+			if (identities == null || identities.Cast<object>().Count() == 0)
 			{
 				return null;
 			}

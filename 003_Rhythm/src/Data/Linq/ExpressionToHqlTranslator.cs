@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Linq;
 using System.Linq.Expressions;
 using Rhythm.Linq;
 
@@ -86,6 +87,36 @@ namespace Rhythm.Data.Linq
 
         protected override Expression VisitMethodCall(MethodCallExpression m)
         {
+            // A Queryable operator records its part after the operators it is applied to:
+            // Where bodies join with AND, and OrderBy, Skip and Take fill their properties.
+            if (m.Method.DeclaringType == typeof(Queryable))
+            {
+                if (m.Arguments[0] is MethodCallExpression source)
+                {
+                    Visit(source);
+                }
+                switch (m.Method.Name)
+                {
+                    case "Where":
+                        if (sb.Length > 0) sb.Append(" AND ");
+                        Visit(((LambdaExpression)StripQuotes(m.Arguments[1])).Body);
+                        return m;
+                    case "OrderBy":
+                    case "ThenBy":
+                        if (ParseOrderByExpression(m, "ASC")) return m;
+                        break;
+                    case "OrderByDescending":
+                    case "ThenByDescending":
+                        if (ParseOrderByExpression(m, "DESC")) return m;
+                        break;
+                    case "Skip":
+                        if (ParseSkipExpression(m)) return m;
+                        break;
+                    case "Take":
+                        if (ParseTakeExpression(m)) return m;
+                        break;
+                }
+            }
 
             // Only Contains is handled, becoming LIKE with the value wrapped in %; for example
             // "ab" becomes "%ab%".
@@ -270,7 +301,7 @@ namespace Rhythm.Data.Linq
         private bool ParseOrderByExpression(MethodCallExpression expression, string order)
         {
             UnaryExpression exp = (UnaryExpression)expression.Arguments[1];
-            LambdaExpression lambdaExpression = (LambdaExpression)NHibernate.Linq.Visitors.Evaluator.PartialEval(exp.Operand);
+            LambdaExpression lambdaExpression = (LambdaExpression)PartialEvaluator.PartialEval(exp.Operand);
             if (lambdaExpression.Body is MemberExpression)
             {
                 MemberExpression member = lambdaExpression.Body as MemberExpression;

@@ -1071,7 +1071,8 @@ namespace Rhythm.Data.Linq
             // Every pagination built here carries this fixed limit of 1000 for QueryBuilder to
             // apply.
             const int pagingLimit = 1000;
-            return new Pagination(!this.skipCount.HasValue ? 0 : this.skipCount.Value, !this.takeCount.HasValue ? 0 : this.takeCount.Value, pagingLimit);
+            // Set through the properties: the constructor refuses the take of 0 that Skip alone gives.
+            return new Pagination { SkipCount = !this.skipCount.HasValue ? 0 : this.skipCount.Value, TakeCount = !this.takeCount.HasValue ? 0 : this.takeCount.Value, MaxTakeCount = pagingLimit };
         }
     }
 }

@@ -73,6 +73,13 @@ namespace Rhythm.Data.Linq {
 		}
 
 		/// <summary>
+		/// True for the default value, which has no where clause.
+		/// </summary>
+		public bool IsNull() {
+			return WhereClause == null;
+		}
+
+		/// <summary>
 		/// Serves as a hash function for a particular type.
 		/// </summary>
 		/// <returns>A hash code for the current <see cref="T:System.Object"></see>.</returns>

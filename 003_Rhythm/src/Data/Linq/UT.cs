@@ -70,11 +70,13 @@ namespace Rhythm.Data.Linq {
             var q = qbr.QueryString;
             var wc = qbr.Wc;
 
-            var hql = "select top 1 1 " + q.From + q.Where + " " + q.OrderBy;
+            // HQL has no "top": one constant row, at most, tells whether any row matches.
+            var hql = "select 1 " + q.From + q.Where;
 
             Output(qbr, hql);
 
             var dataQuery = session.CreateQuery(hql);
+            dataQuery.SetMaxResults(1);
             SetParams(wc, dataQuery);
             return dataQuery;
         }
@@ -178,7 +180,7 @@ namespace Rhythm.Data.Linq {
                 }
             }
             else {
-                takeCount = cfg.PageSize;
+                takeCount = cfg == null ? p.MaxTakeCount : cfg.PageSize;
             }
             return takeCount;
         }
@@ -236,7 +238,8 @@ namespace Rhythm.Data.Linq {
             var r = new OrderByDef[os.Count];
             for(var i = 0; i < os.Count; i++) {
                 r[i] = new OrderByDef() {
-                    Key = ConvertOrder(modelType, os[i]),
+                    // The key is the bare path: ConvertOrderBy(IList<OrderByDef>) adds the direction.
+                    Key = Rhythm.Linq.ExpressionUtility.ContactModelPropertyVistHierarchyExpression(os[i].Expression.Body, modelType),
                     Direction = os[i].Direction
                 };
             }
