@@ -152,7 +152,12 @@ namespace Rhythm.Collections.Specialized
 		/// <param name="arrayIndex"></param>
 		public void CopyTo(TTarget[] array, int arrayIndex)
 		{
-            PreAllocatedListBase<TSource>.CopyToInternal(this._bucket,this.startIndex,array,arrayIndex,Math.Min(array.Length,this._takeCount));
+            // Each item goes through the getter, since the bucket holds TSource, not TTarget.
+            int length = Math.Min(array.Length - arrayIndex, this._takeCount);
+            for (int i = 0; i < length; i++)
+            {
+                array[arrayIndex + i] = this._getter(this._bucket[this.startIndex + i]);
+            }
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
