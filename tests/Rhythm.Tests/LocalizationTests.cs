@@ -1,20 +1,44 @@
-using System;
-using System.IO;
+using System.Collections.Generic;
 using Microsoft.AspNetCore.Http;
 using Rhythm.Globalization;
-using Rhythm.Modular;
 using Xunit;
 
 namespace Rhythm.Tests
 {
+    public static class LocaleModuleSource
+    {
+        public const string Name = "LocaleModule";
+
+        public const string Source = @"
+namespace LocaleModule
+{
+    public class Greeter
+    {
+    }
+}";
+
+        public static readonly Dictionary<string, string> Files = new Dictionary<string, string>
+        {
+            ["Resource/Localization/en-US/String/_Shared.json"] = "{ \"Items\": { \"Hello\": \"Hello\" } }",
+            ["Resource/Localization/zh-CN/String/_Shared.json"] = "{ \"Items\": { \"Hello\": \"你好\" } }",
+            ["Resource/Localization/en-US/String/LocaleModule.Greeter.json"] = Welcome("Welcome"),
+            ["Resource/Localization/zh-CN/String/LocaleModule.Greeter.json"] = Welcome("欢迎"),
+        };
+
+        private static string Welcome(string text)
+        {
+            return "{ \"Items\": { \"Welcome\": { \"$type\": \"Rhythm.Globalization.Templating.TemplateLocalizationDef, Rhythm\", \"Template\": \"" + text + ", @Model.Arguments[0]!\" } } }";
+        }
+    }
+
     [Collection("Global state")]
     public class LocalizationTests
     {
-        private static readonly Lazy<LocalizationManager> Manager = new Lazy<LocalizationManager>(Initialize);
+        private readonly LocalizationHelper greeter;
 
-        public LocalizationTests()
+        public LocalizationTests(AppHost host)
         {
-            LocalizationManager.Instance = Manager.Value;
+            greeter = LocalizationHelper.For(AppHost.ModuleType("LocaleModule", "LocaleModule.Greeter"));
         }
 
         [Theory]
@@ -29,47 +53,19 @@ namespace Rhythm.Tests
             http.Request.QueryString = new QueryString(query);
             if (cookie != null) http.Request.Headers.Cookie = "!lang=" + cookie;
             if (acceptLanguage != null) http.Request.Headers.AcceptLanguage = acceptLanguage;
-            using (var context = new WorkContext { HttpContext = http })
+            using (var context = WorkContext.Create())
             {
-                Assert.Equal(expected, LocalizationHelper.For<LocalizationTests>().L(context, "Hello"));
+                context.HttpContext = http;
+                Assert.Equal(expected, greeter.L(context, "Hello"));
             }
         }
 
         [Fact]
         public void TemplatedEntryRendersItsArgumentsInTheGivenCulture()
         {
-            var helper = LocalizationHelper.For<LocalizationTests>();
-
-            Assert.Equal("欢迎, Ann!", helper.L(Culture.GetCulture("zh-CN"), "Welcome", "Ann"));
-            Assert.Equal("Welcome, Ann!", helper.L(Culture.GetCulture("en-US"), "Welcome", "Ann"));
-            Assert.Equal("你好", helper.L(Culture.GetCulture("zh-CN"), "Hello"));
-        }
-
-        private static LocalizationManager Initialize()
-        {
-            var root = Path.Combine(Path.GetTempPath(), "rhythm-localization-" + Guid.NewGuid().ToString("N"));
-            var module = Path.Combine(root, "Modules", "Test");
-            WriteStrings(module, "en-US", "Hello", "Welcome");
-            WriteStrings(module, "zh-CN", "你好", "欢迎");
-            ModuleManager.Modules = new[]
-            {
-                new ModuleInfo(new ModuleSetupInformation { Name = "Test", Directory = new DirectoryInfo(module) })
-                {
-                    EntryAssembly = typeof(LocalizationTests).Assembly
-                }
-            };
-
-            var lm = new LocalizationManager();
-            LocalizationStartup.InitializeAsync(null, lm).Wait();
-            return lm;
-        }
-
-        private static void WriteStrings(string module, string culture, string hello, string welcome)
-        {
-            var dir = Directory.CreateDirectory(Path.Combine(module, "Resource", "Localization", culture, "String")).FullName;
-            File.WriteAllText(Path.Combine(dir, "_Shared.json"), "{ \"Items\": { \"Hello\": \"" + hello + "\" } }");
-            File.WriteAllText(Path.Combine(dir, typeof(LocalizationTests).FullName + ".json"),
-                "{ \"Items\": { \"Welcome\": { \"$type\": \"Rhythm.Globalization.Templating.TemplateLocalizationDef, Rhythm\", \"Template\": \"" + welcome + ", @Model.Arguments[0]!\" } } }");
+            Assert.Equal("欢迎, Ann!", greeter.L(Culture.GetCulture("zh-CN"), "Welcome", "Ann"));
+            Assert.Equal("Welcome, Ann!", greeter.L(Culture.GetCulture("en-US"), "Welcome", "Ann"));
+            Assert.Equal("你好", greeter.L(Culture.GetCulture("zh-CN"), "Hello"));
         }
     }
 }

@@ -47,8 +47,18 @@ namespace Rhythm.IO
             timer = new Timer(OnQuiet);
         }
 
+        /// <summary>
+        /// Started watchers are kept alive until disposed, since callers often hold no reference
+        /// to them and the system watcher holds its owner only weakly.
+        /// </summary>
+        private static readonly HashSet<FileChangeWatcher> started = new HashSet<FileChangeWatcher>();
+
         public void Start()
         {
+            lock (started)
+            {
+                started.Add(this);
+            }
             watcher.EnableRaisingEvents = true;
         }
 
@@ -108,6 +118,10 @@ namespace Rhythm.IO
                 pending.Clear();
             }
 
+            lock (started)
+            {
+                started.Remove(this);
+            }
             watcher.EnableRaisingEvents = false;
             watcher.Dispose();
             timer.Dispose();

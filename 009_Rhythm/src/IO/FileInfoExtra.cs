@@ -8,11 +8,15 @@ namespace Rhythm.IO
     /// </summary>
     public class FileInfoExtra
     {
-        private string md5;
+        private readonly Task<string> md5;
 
+        /// <summary>
+        /// The hash is read as soon as the file is seen, so it is the content of that moment.
+        /// </summary>
         public FileInfoExtra(FileInfo file)
         {
             File = file;
+            md5 = Task.Run(() => FileUtility.GetMD5Code(file));
         }
 
         public FileInfo File { get; }
@@ -28,12 +32,12 @@ namespace Rhythm.IO
 
         public string GetMD5Code()
         {
-            return md5 ?? (md5 = FileUtility.GetMD5Code(File));
+            return md5.GetAwaiter().GetResult();
         }
 
         public Task<string> GetMD5CodeAsync()
         {
-            return md5 != null ? Task.FromResult(md5) : Task.Run(() => GetMD5Code());
+            return md5;
         }
 
         public static explicit operator FileInfoExtra(FileInfo file)
