@@ -21,7 +21,33 @@ namespace Rhythm {
         private readonly DatabaseInstance _database;
 
         public static RepositoryManager Default { get; set; }
-        public RepositoryContextManager Current { get; set; }
+        /// <summary>
+        /// The repositories of the current work context, created on first use and disposed with
+        /// that context.
+        /// </summary>
+        public RepositoryContextManager Current
+        {
+            get
+            {
+                var context = WorkContext.Current;
+                if (context == null)
+                {
+                    return null;
+                }
+                var key = typeof(RepositoryContextManager).FullName + "#" + _database?.Name;
+                lock (context.Items)
+                {
+                    if (!context.Items.TryGetValue(key, out var manager))
+                    {
+                        var created = BeginContext(context);
+                        manager = created;
+                        context.Items[key] = created;
+                        context.ServiceProvider.SetContextValue(key, new LazyValueDisposeProxy<RepositoryContextManager>(new ConstantLazyValue<RepositoryContextManager>(created), x => created.Dispose()));
+                    }
+                    return (RepositoryContextManager)manager;
+                }
+            }
+        }
 
         public RepositoryManager(MultiDatabaseManager multiDatabase, DatabaseInstance database, IExceptionManager exceptionController, ITransactionFactory transactionFactory, Castle.Windsor.WindsorContainer container) : base(new DependencyManagerSetting {
             ExceptionController = exceptionController,
