@@ -39,6 +39,9 @@ namespace Rhythm.Data
 
         public static void StartupData(IContext context, IoC defaultDepency)
         {
+            // NHibernate writes its own log through NLog.
+            NHibernate.LoggerProvider.SetLoggersFactory(new Rhythm.Logging.NLog.NLogLoggerFactory());
+
             // Capacity hint for the per-database registrations: the module count, or 10 when no
             // module list is loaded.
             var n = ModuleManager.Modules?.Count() ?? 10;
