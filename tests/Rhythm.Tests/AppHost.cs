@@ -123,6 +123,13 @@ namespace Rhythm.Tests
         {
             Host.StopAsync().GetAwaiter().GetResult();
             Host.Dispose();
+            try
+            {
+                Directory.Delete(ContentRoot, true);
+            }
+            catch (IOException)
+            {
+            }
         }
     }
 
