@@ -110,6 +110,10 @@ namespace Rhythm.Data
                 }
             }
 
+            // Each registration becomes the default, so the last one answers an unnamed ISession;
+            // the master's goes in again last, as the context's ISession is the master database's.
+            ContextDependencyManager.Default.Register<ISession>(databaseMap[DatabaseInstance.MasterName].SessionLazyFactory);
+
             var sessionFactoryRegistrationAggregate = ComponentAggregateRegistrationUtility
             .CreateAggregateRegistration(
                 (x) => x.SessionFactory
