@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Rhythm.Configuration;
 using Rhythm.Console;
 using Rhythm.Data;
+using Rhythm.Data.KeyValue;
 using Rhythm.EventSourcing;
 using Rhythm.Globalization;
 using Rhythm.Security;
@@ -45,6 +46,7 @@ namespace Rhythm.Foundation
             {
                 //注册系统配置
                 x.Database.DependencyManager.Register<ISettingManager, SettingManager>();
+                x.Database.DependencyManager.Register<IKeyObjectStorageManager, KeyObjectStorageManager>();
             });
         }
 
