@@ -12,13 +12,13 @@ namespace Rhythm.Web
         #region IModelProvider 成员
 
         /// <summary>
-        /// Reads only the query string under ModelName. A missing key leaves Result unset. A name
-        /// that Type.GetType cannot resolve still succeeds, with a null model, because throwOnError
-        /// is false.
+        /// Reads the request's values (query string, form, route) under ModelName. A missing key
+        /// leaves Result unset. A name that Type.GetType cannot resolve still succeeds, with a null
+        /// model, because throwOnError is false.
         /// </summary>
         public Task BindModelAsync(ModelBindingContext bindingContext)
         {
-            string value = (string)bindingContext.HttpContext.Request.Query[bindingContext.ModelName];
+            string value = bindingContext.ValueProvider.GetValue(bindingContext.ModelName).FirstValue;
             if (value == null)
                 return Task.CompletedTask;
             bindingContext.Result = ModelBindingResult.Success(Type.GetType(value, false));

@@ -3,9 +3,13 @@ using System.Collections.Generic;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Controllers;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
+using Microsoft.AspNetCore.Mvc.ModelBinding.Metadata;
 using Microsoft.AspNetCore.Mvc.Razor;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 using Rhythm.Web.Mvc;
 using Microsoft.AspNetCore.Http;
 using Rhythm.Data;
@@ -74,6 +78,8 @@ namespace Rhythm.Startup
 				{
 					OnConfigureMvcRazor(options);
 				});
+			// Controllers are resolved from the container, where ControllerManager registers them.
+			services.Replace(ServiceDescriptor.Transient<IControllerActivator, ServiceBasedControllerActivator>());
 			services.AddCors(options =>
 			{
 				// Allows any origin, header and method; it takes effect only through OnUseCors.
@@ -167,12 +173,19 @@ namespace Rhythm.Startup
 			options.EnableEndpointRouting = false;
 			// Inserted at index 0 so it runs before the built-in binders for the pagination type.
 			options.ModelBinderProviders.Insert(0, new CustomModelBinderProvider(new PaginationModelBinder(), PaginationModelBinder.ModelType));
+			// Type values, e.g. the value type of a search criterion (CriterionDef.ValueType): MVC
+			// leaves Type out of binding through its only ExcludeBindingMetadataProvider.
+			options.ModelBinderProviders.Insert(0, new CustomModelBinderProvider(new TypeModelBinder(), typeof(Type)));
+			options.ModelMetadataDetailsProviders.RemoveType<ExcludeBindingMetadataProvider>();
 		}
 		protected virtual void OnInitMvcAreas(IContext wc, Microsoft.AspNetCore.Routing.IRouteBuilder routeBuilder)
 		{
 			var collection=new AreaCollection();
 			collection.Routes = routeBuilder;
 			collection.Areas = new List<AreaRegistration>(2);
+			// The route of the management URL helpers (UrlHelperExtensions), e.g.
+			// ~/Management/XQuery/DataTableQuery?id=.
+			routeBuilder.MapModuleRoute("Management", "Management/{controller=Home}/{action=Index}/{id?}", new { area = "Management" });
 
 			// Area registration happens in handlers of the init event that get this collection.
 			using (wc.BeginInit(collection))

@@ -12,6 +12,7 @@ using Rhythm.Startup;
 using Rhythm.Threading;
 using Rhythm.Transaction;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.IO.Compression;
 
 namespace Rhythm.Web
@@ -61,7 +62,10 @@ namespace Rhythm.Web
 
             using (@event.Event.Context.BeginInit(controllerManager, @event.Event.DependencyManager))
             {
-
+                // The controllers of this assembly and of every module, registered in the
+                // container and cached by name for ModuleControllerFactory and MVC.
+                controllerManager.RegisterFromAssembly(ModuleManager.Modules.Select(m => m.EntryAssembly).Prepend(typeof(ControllerManager).Assembly).ToList());
+                @event.Event.Input.MvcBuilder.PartManager.FeatureProviders.Add(new ModuleControllerFeatureProvider(controllerManager));
             }
 
             // Module routing creates controllers through this manager from here on.

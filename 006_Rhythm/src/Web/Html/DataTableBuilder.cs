@@ -107,7 +107,12 @@ namespace Rhythm.Web.Html
 
 
             var bd = info.DataSource;
-            var result = DynamicQueryUtility.Query2(bd, parsedCriteria);
+            PaginatedResult<TModel> result;
+            // The data source's repository queries on the session of the current work context.
+            using (WorkContext.Current.Attach((IRepository)bd.QueryProvider))
+            {
+                result = DynamicQueryUtility.Query2(bd, parsedCriteria);
+            }
 
             var jsonData = ConvertData(info, result);
 
