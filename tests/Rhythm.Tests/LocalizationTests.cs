@@ -1,5 +1,6 @@
 using System.Collections.Generic;
-using Microsoft.AspNetCore.Http;
+using System.Net.Http;
+using System.Threading.Tasks;
 using Rhythm.Globalization;
 using Xunit;
 
@@ -10,10 +11,27 @@ namespace Rhythm.Tests
         public const string Name = "LocaleModule";
 
         public const string Source = @"
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
+using Rhythm;
+using Rhythm.Globalization;
+using Rhythm.Startup;
+using Rhythm.Web;
 namespace LocaleModule
 {
     public class Greeter
     {
+    }
+
+    public static class LocaleStartupEventProcessor
+    {
+        // Answers /locale/hello with the Hello text in the request's culture.
+        public static void On(Begin<InitComponent<AreaCollection>> @event)
+        {
+            @event.Event.Component.Routes.MapGet(""locale/hello"", context =>
+                context.Response.WriteAsync(LocalizationHelper.For<Greeter>().L(context.WorkContext(), ""Hello"")));
+        }
     }
 }";
 
@@ -34,10 +52,12 @@ namespace LocaleModule
     [Collection("Global state")]
     public class LocalizationTests
     {
+        private readonly AppHost host;
         private readonly LocalizationHelper greeter;
 
         public LocalizationTests(AppHost host)
         {
+            this.host = host;
             greeter = LocalizationHelper.For(AppHost.ModuleType("LocaleModule", "LocaleModule.Greeter"));
         }
 
@@ -47,16 +67,15 @@ namespace LocaleModule
         [InlineData("", null, "zh-CN,en;q=0.8", "你好")]
         [InlineData("?!lang=en-US", "zh-CN", "zh-CN", "Hello")]
         [InlineData("", null, "fr-FR, en-US;q=0.5", "Hello")]
-        public void RequestCultureComesFromQueryThenCookieThenAcceptLanguage(string query, string cookie, string acceptLanguage, string expected)
+        public async Task RequestCultureComesFromQueryThenCookieThenAcceptLanguage(string query, string cookie, string acceptLanguage, string expected)
         {
-            var http = new DefaultHttpContext();
-            http.Request.QueryString = new QueryString(query);
-            if (cookie != null) http.Request.Headers.Cookie = "!lang=" + cookie;
-            if (acceptLanguage != null) http.Request.Headers.AcceptLanguage = acceptLanguage;
-            using (var context = WorkContext.Create())
+            using (var client = new HttpClient())
+            using (var request = new HttpRequestMessage(HttpMethod.Get, host.Url("/locale/hello" + query)))
             {
-                context.HttpContext = http;
-                Assert.Equal(expected, greeter.L(context, "Hello"));
+                if (cookie != null) request.Headers.Add("Cookie", "!lang=" + cookie);
+                if (acceptLanguage != null) request.Headers.TryAddWithoutValidation("Accept-Language", acceptLanguage);
+                var response = await client.SendAsync(request);
+                Assert.Equal(expected, await response.Content.ReadAsStringAsync());
             }
         }
 
