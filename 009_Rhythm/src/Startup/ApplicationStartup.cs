@@ -237,7 +237,12 @@ namespace Rhythm.Startup
             {
                 logger.Error(msg, ex);
             }
-			preStartSemaphore.Release();
+			// A failure after pre-start released the semaphore (in the awaited module task) must
+			// not release it twice.
+			if (preStartSemaphore.CurrentCount == 0)
+			{
+				preStartSemaphore.Release();
+			}
 		}
 
 		public static void RaiseStartup(WorkContext wc, StartupArgument startupArgument)
