@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -8,15 +9,12 @@ namespace Rhythm.IO
     /// </summary>
     public class FileInfoExtra
     {
-        private readonly Task<string> md5;
+        private readonly Lazy<Task<string>> md5;
 
-        /// <summary>
-        /// The hash is read as soon as the file is seen, so it is the content of that moment.
-        /// </summary>
         public FileInfoExtra(FileInfo file)
         {
             File = file;
-            md5 = Task.Run(() => FileUtility.GetMD5Code(file));
+            md5 = new Lazy<Task<string>>(() => Task.Run(() => FileUtility.GetMD5Code(file)));
         }
 
         public FileInfo File { get; }
@@ -32,12 +30,12 @@ namespace Rhythm.IO
 
         public string GetMD5Code()
         {
-            return md5.GetAwaiter().GetResult();
+            return md5.Value.GetAwaiter().GetResult();
         }
 
         public Task<string> GetMD5CodeAsync()
         {
-            return md5;
+            return md5.Value;
         }
 
         public static explicit operator FileInfoExtra(FileInfo file)

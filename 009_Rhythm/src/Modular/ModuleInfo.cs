@@ -31,6 +31,12 @@ namespace Rhythm.Modular
         public ModuleInfo(ModuleSetupInformation setupInformation)
         {
             SetupInformation = setupInformation ?? throw new ArgumentNullException(nameof(setupInformation));
+            // The module's files are hashed now, as loaded, so a later change of them can be told.
+            var files = setupInformation.ReferencedFiles;
+            for (int i = 0; i < (files?.Count ?? 0); i++)
+            {
+                files[i].GetMD5CodeAsync();
+            }
         }
 
         public ModuleSetupInformation SetupInformation { get; }
