@@ -21,9 +21,8 @@ namespace Rhythm
         private readonly List<ITrace> traces = new List<ITrace>();
         private readonly List<IContext> childs = new List<IContext>();
         private readonly WorkContext parent;
-        private readonly IContext previous;
-        private ContextServiceProvider serviceProvider;
-        private HttpContext httpContext;
+        private IContext previous;
+        private readonly ContextServiceProvider serviceProvider;
         private bool isDisposed;
 
         public WorkContext() : this(null)
@@ -37,13 +36,8 @@ namespace Rhythm
             this.Items = new Dictionary<object, object>();
             if (parent != null)
             {
-                this.httpContext = parent.httpContext;
+                this.HttpContext = parent.HttpContext;
             }
-        }
-
-        private WorkContext(IContext previous, bool setCurrent) : this(null)
-        {
-            this.previous = previous;
         }
 
         /// <summary>
@@ -76,7 +70,7 @@ namespace Rhythm
             catch (NotSupportedException)
             {
             }
-            var context = new WorkContext(previous, true);
+            var context = new WorkContext { previous = previous };
             try
             {
                 provider.Context = context;
@@ -88,11 +82,7 @@ namespace Rhythm
         }
 
         [JsonIgnore]
-        public HttpContext HttpContext
-        {
-            get => httpContext;
-            set => httpContext = value;
-        }
+        public HttpContext HttpContext { get; set; }
 
         /// <summary>
         /// The culture of this context, created on first read by the registered culture factory.
@@ -140,8 +130,6 @@ namespace Rhythm
                 }
             }
         }
-
-        public IContext Parent => parent;
 
         public IContext CreateChildContext()
         {

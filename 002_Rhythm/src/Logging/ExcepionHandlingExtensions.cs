@@ -17,11 +17,6 @@ namespace Rhythm.ErrorHandling
         private const string ExceptionIdKey = "Rhythm.ErrorHandling.ExceptionId";
         private const string ModelStateKey = "Rhythm.ErrorHandling.ModelState";
 
-        /// <summary>
-        /// Severity name stored by SetValidationSeverity.
-        /// </summary>
-        public const string ValidationSeverity = "Validation";
-
         public static bool HasAlreadyLogged(this Exception exception)
         {
             return exception.Data[AlreadyLoggedKey] is bool logged && logged;
@@ -60,26 +55,16 @@ namespace Rhythm.ErrorHandling
         /// </summary>
         public static T SetValidationSeverity<T>(this T exception) where T : Exception
         {
-            exception.Data[SeverityKey] = ValidationSeverity;
+            exception.Data[SeverityKey] = ExceptionSeverity.Validation;
             return exception;
         }
 
         /// <summary>
-        /// The stored severity (an ExceptionSeverity or its name, as SetValidationSeverity
-        /// stores); Error when none is stored.
+        /// The stored severity; Error when none is stored.
         /// </summary>
         public static ExceptionSeverity GetSeverity(this Exception exception)
         {
-            var severity = exception.Data[SeverityKey];
-            if (severity is ExceptionSeverity value)
-            {
-                return value;
-            }
-            if (severity is string name && Enum.TryParse(name, out value))
-            {
-                return value;
-            }
-            return ExceptionSeverity.Error;
+            return exception.Data[SeverityKey] is ExceptionSeverity value ? value : ExceptionSeverity.Error;
         }
 
         /// <summary>

@@ -11,21 +11,6 @@ namespace Rhythm.Reflection
             return (T)Attribute.GetCustomAttribute(member, typeof(T), inherit);
         }
 
-        public static T GetAttribute<T>(this Type type, bool inherit) where T : Attribute
-        {
-            return (T)Attribute.GetCustomAttribute(type, typeof(T), inherit);
-        }
-
-        public static T GetAttribute<T>(this MethodInfo method, bool inherit) where T : Attribute
-        {
-            return (T)Attribute.GetCustomAttribute(method, typeof(T), inherit);
-        }
-
-        public static T GetAttribute<T>(this PropertyInfo property, bool inherit) where T : Attribute
-        {
-            return (T)Attribute.GetCustomAttribute(property, typeof(T), inherit);
-        }
-
         public static T[] GetAttributes<T>(this Type type, bool inherit) where T : Attribute
         {
             return (T[])Attribute.GetCustomAttributes(type, typeof(T), inherit);
