@@ -17,5 +17,24 @@ namespace Rhythm
             }
             return value;
         }
+
+        /// <summary>
+        /// The value kept in this context under the key, created on first use and disposed with
+        /// the context.
+        /// </summary>
+        public static ILazyValue<T> GetOrAddContextValue<T>(this IContext context, string key, System.Func<ILazyValue<T>> create)
+        {
+            lock (context.Items)
+            {
+                if (context.Items.TryGetValue(key, out var value))
+                {
+                    return (ILazyValue<T>)value;
+                }
+                var created = create();
+                context.Items[key] = created;
+                context.ServiceProvider.SetContextValue(key, created);
+                return created;
+            }
+        }
     }
 }

@@ -34,18 +34,11 @@ namespace Rhythm {
                 {
                     return null;
                 }
-                var key = typeof(RepositoryContextManager).FullName + "#" + _database?.Name;
-                lock (context.Items)
+                return context.GetOrAddContextValue(typeof(RepositoryContextManager).FullName + "#" + _database?.Name, () =>
                 {
-                    if (!context.Items.TryGetValue(key, out var manager))
-                    {
-                        var created = BeginContext(context);
-                        manager = created;
-                        context.Items[key] = created;
-                        context.ServiceProvider.SetContextValue(key, new LazyValueDisposeProxy<RepositoryContextManager>(new ConstantLazyValue<RepositoryContextManager>(created), x => created.Dispose()));
-                    }
-                    return (RepositoryContextManager)manager;
-                }
+                    var created = BeginContext(context);
+                    return new LazyValueDisposeProxy<RepositoryContextManager>(new ConstantLazyValue<RepositoryContextManager>(created), x => created.Dispose());
+                }).GetValue();
             }
         }
 

@@ -27,18 +27,7 @@ namespace Rhythm.Data
             {
                 return context.ServiceProvider.GetContextValue<ISession>();
             }
-            var key = typeof(ISession).FullName + "#" + database.Name;
-            lock (context.Items)
-            {
-                if (context.Items.TryGetValue(key, out var value))
-                {
-                    return (ILazyValue<ISession>)value;
-                }
-                var lazyValue = database.SessionLazyFactory.Create(context);
-                context.Items[key] = lazyValue;
-                context.ServiceProvider.SetContextValue(key, lazyValue);
-                return lazyValue;
-            }
+            return context.GetOrAddContextValue(typeof(ISession).FullName + "#" + database.Name, () => database.SessionLazyFactory.Create(context));
         }
 
         private static TListener[] Append<TListener>(TListener[] listeners, TListener listener)

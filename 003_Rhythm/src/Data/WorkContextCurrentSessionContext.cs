@@ -19,11 +19,17 @@ namespace Rhythm.Data
             this.factory = factory;
         }
 
+        private DatabaseInstance database;
+
         public ISession CurrentSession()
         {
-            var databases = IoC.Default.Resolve<MultiDatabaseManager>().Databases;
-            var database = databases.Values.FirstOrDefault(x => ReferenceEquals(x.SessionFactory, factory))
-                ?? throw new InvalidOperationException("No database of session factory " + factory.Settings.SessionFactoryName);
+            // Found on first use: the database gets its session factory only after this is built.
+            if (database == null)
+            {
+                var databases = IoC.Default.Resolve<MultiDatabaseManager>().Databases;
+                database = databases.Values.FirstOrDefault(x => ReferenceEquals(x.SessionFactory, factory))
+                    ?? throw new InvalidOperationException("No database of session factory " + factory.Settings.SessionFactoryName);
+            }
             return SessionUtility.GetContextSession(WorkContext.Current, database).GetValue();
         }
     }
