@@ -154,9 +154,8 @@ namespace Rhythm
         private static string GetKey<TComponent>(IDepedency<TComponent> depedency)
             where TComponent : class
         {
-            // Key format is "AssemblyQualifiedName#Name", e.g. "Ns.IFoo, Asm, ...#a" for name "a";
-            // the component must have been registered under exactly this key.
-            return depedency.ComponentType.AssemblyQualifiedName + "#" + depedency.Name;
+            // The key RegisterNamed registers under and Resolve<T>(name) reads.
+            return Named(depedency.ComponentType, depedency.Name);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace Rhythm
 
 		/// <summary>
 		/// Adds pairs of neighbouring criterions, each as its own restriction, skipping null
-		/// right-hand items; junctions beyond the array default to AND and end the loop. A null
+		/// right-hand items (trailing null items are left out); junctions beyond the array default to AND and end the loop. A null
 		/// junction or an unknown word also means AND.
 		/// </summary>
 		protected internal static void AddJunctions(ICriteria criteria, AbstractCriterion[] criterions, string[] junctions)
@@ -52,11 +52,21 @@ namespace Rhythm
 			}
 			for (int i = 0; i < criterions.Length - 1; i++)
 			{
+				int left = i;
 				AbstractCriterion right = criterions[i + 1];
 				while (right == null && i < criterions.Length - 1)
 				{
 					i++;
 					right = criterions[i];
+				}
+				if (right == null)
+				{
+					// Only null items are left: the first item stands alone, a later one is in its pair already.
+					if (left == 0)
+					{
+						criteria.Add(criterions[0]);
+					}
+					break;
 				}
 				if (i >= junctions.Length)
 				{

@@ -70,6 +70,8 @@ namespace Rhythm.Tests
         string Greet(string name);
 
         string Fail();
+
+        string Recover(string id);
     }
 
     public class GreetingService : IGreetingService
@@ -77,6 +79,8 @@ namespace Rhythm.Tests
         public virtual string Greet(string name) => "Hello " + name;
 
         public virtual string Fail() => throw new InvalidOperationException("service failed");
+
+        public virtual string Recover(string id) => throw new InvalidOperationException("not recovered " + id);
     }
 
     public class CoreTestTransactionFactory : ITransactionFactory
@@ -131,6 +135,36 @@ namespace Rhythm.Tests
                 Assert.NotSame(first, b.ServiceProvider.Get<CoreTestComponent>());
                 Assert.Equal(2, created);
             }
+        }
+
+        [Fact]
+        public void KeyedContextValueIsReadUnderItsKey()
+        {
+            using (var wc = WorkContext.Create())
+            {
+                wc.ServiceProvider.Set<string>("color", "red");
+                Assert.Equal("red", wc.ServiceProvider.Get<string>("color"));
+                Assert.Throws<InvalidOperationException>(() => wc.ServiceProvider.Get<string>("size"));
+            }
+        }
+
+        [Fact]
+        public void NamedDependencyResolvesTheComponentRegisteredUnderItsName()
+        {
+            var manager = new DependencyManager<object>(new DependencyManagerSetting { NoProxy = true, Container = IoC.Default.CreateChild().Container });
+            var service = new GreetingService();
+            manager.RegisterNamed(typeof(IGreetingService), "a", service);
+            Assert.Same(service, manager.Resolve(new DepedencyBuilder<IGreetingService>().Named("a").Build()));
+        }
+
+        [Fact]
+        public void MethodExceptionHandlerKeyedOnTheInterfaceHandlesTheClassMethod()
+        {
+            BusinessLayerExceptionController.Instance.Handlers.AddRange(new MethodExceptionHandlerBuilder<IGreetingService>()
+                .Add((IGreetingService s, string id) => s.Recover(id), (context, target, id) => "recovered " + id).Build());
+            var services = new ServiceManager(BusinessLayerExceptionController.Instance, new CoreTestTransactionFactory(), IoC.Default.CreateChild().Container);
+            services.RegisterFromAssembly(typeof(GreetingService).Assembly);
+            Assert.Equal("recovered 7", services.Resolve<IGreetingService>().Recover("7"));
         }
 
         [Fact]

@@ -200,6 +200,18 @@ namespace ShopModule
         }
 
         [Fact]
+        public void AnEmptyLastRestrictionIsSkipped()
+        {
+            SavePersons("trail-", ("a", 20, 1), ("b", 30, 1));
+            using (WorkContext.Create())
+            {
+                IXQueryProvider<Person> repository = RepositoryManager.Default.Current.For<Person>();
+                var page = repository.PageOf(new[] { "Name", "Age" }, new[] { RestrictionType.LikeStart, RestrictionType.Ge }, new[] { "trail-", "" }, new[] { "And" }, new[] { "Age asc" }, 1, 10);
+                Assert.Equal(new[] { "trail-a", "trail-b" }, page.Items.Select(x => x.Name));
+            }
+        }
+
+        [Fact]
         public void TransactionalServiceMethodCommitsOnReturnAndRollsBackOnAThrow()
         {
             dynamic service = ServiceManager.Default.Resolve(AppHost.ModuleType("ShopModule", "ShopModule.ShopService"));

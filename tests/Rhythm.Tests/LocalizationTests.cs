@@ -24,6 +24,10 @@ namespace LocaleModule
     {
     }
 
+    public class Other
+    {
+    }
+
     public static class LocaleStartupEventProcessor
     {
         // Answers /locale/hello with the Hello text in the request's culture.
@@ -39,6 +43,7 @@ namespace LocaleModule
         {
             ["Resource/Localization/en-US/String/_Shared.json"] = "{ \"Items\": { \"Hello\": \"Hello\" } }",
             ["Resource/Localization/zh-CN/String/_Shared.json"] = "{ \"Items\": { \"Hello\": \"你好\" } }",
+            ["Resource/Localization/ja-JP/String/_Shared.json"] = "{ \"Items\": { \"Hello\": \"こんにちは\" } }",
             ["Resource/Localization/en-US/String/LocaleModule.Greeter.json"] = Welcome("Welcome"),
             ["Resource/Localization/zh-CN/String/LocaleModule.Greeter.json"] = Welcome("欢迎"),
         };
@@ -77,6 +82,15 @@ namespace LocaleModule
                 var response = await client.SendAsync(request);
                 Assert.Equal(expected, await response.Content.ReadAsStringAsync());
             }
+        }
+
+        [Fact]
+        public void SharedTextsReachTypesWithoutAFileOfTheirOwn()
+        {
+            var other = LocalizationHelper.For(AppHost.ModuleType("LocaleModule", "LocaleModule.Other"));
+            Assert.Equal("你好", other.L(Culture.GetCulture("zh-CN"), "Hello"));
+            // ja-JP has _Shared.json and no type file.
+            Assert.Equal("こんにちは", greeter.L(Culture.GetCulture("ja-JP"), "Hello"));
         }
 
         [Fact]

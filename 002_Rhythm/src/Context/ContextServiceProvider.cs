@@ -49,10 +49,8 @@ namespace Rhythm.Context
 
         public T Get<T>(string name)
         {
-            // The named lookup key is the assembly-qualified type name plus "#" plus the name. Set
-            // and SetContextValue with a key store under the raw key exactly as given.
-            var key = TypeTable<T>.Type.AssemblyQualifiedName + "#" + name;
-            if (!TryGetValue<string, T>(contextValueKeyMap, key, out var value))
+            // Read under the key exactly as Set and SetContextValue store it.
+            if (!TryGetValue<string, T>(contextValueKeyMap, name, out var value))
             {
                 throw new InvalidOperationException("Not registered Context Object " + TypeTable<T>.Type.FullName + "#" + name);
             }

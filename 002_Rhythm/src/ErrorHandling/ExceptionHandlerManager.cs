@@ -59,7 +59,7 @@ namespace Rhythm.ErrorHandling
             for (int i = 0; i < methodHandlers.Count; i++)
             {
                 var info = methodHandlers[i];
-                if (info.Method.MethodHandle == method.MethodHandle && (target == null || info.TargetType.IsInstanceOfType(target)))
+                if ((info.Method.MethodHandle == method.MethodHandle || Implements(info.Method, method, target)) && (target == null || info.TargetType.IsInstanceOfType(target)))
                 {
                     var context = new ExceptionContext { Exception = exception };
                     var result = info.Handler(context, target, args);
@@ -84,6 +84,22 @@ namespace Rhythm.ErrorHandling
                 ExceptionDispatchInfo.Capture(exception).Throw();
             }
             throw exception;
+        }
+
+        /// <summary>
+        /// Whether the called method is the target's implementation of the interface method a
+        /// handler is keyed on.
+        /// </summary>
+        private static bool Implements(MethodInfo interfaceMethod, MethodInfo method, object target)
+        {
+            var type = target?.GetType() ?? method.DeclaringType;
+            if (!interfaceMethod.DeclaringType.IsInterface || !interfaceMethod.DeclaringType.IsAssignableFrom(type))
+            {
+                return false;
+            }
+            var map = type.GetInterfaceMap(interfaceMethod.DeclaringType);
+            var index = Array.IndexOf(map.InterfaceMethods, interfaceMethod);
+            return index >= 0 && map.TargetMethods[index].GetBaseDefinition().MethodHandle == method.GetBaseDefinition().MethodHandle;
         }
     }
 

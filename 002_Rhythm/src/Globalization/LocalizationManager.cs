@@ -390,6 +390,11 @@ namespace Rhythm.Globalization
                 // Add throws if two files map to the same type.
                 typeLocalizationMap.Add(ii.Type, new Localization(culture, localization2, null, null, " Type = " + ii.Type.FullName + ", Localization =  " + ii.Path));
             }
+            // Under object, which every type lookup reaches, for the types without a file of their own.
+            if (sharedMap != null)
+            {
+                typeLocalizationMap.Add(typeof(object), new Localization(culture, sharedMap, null, null, " Type = _Shared"));
+            }
             return typeLocalizationMap;
         }
 
