@@ -317,6 +317,23 @@ namespace AccessModule
         }
 
         [Fact]
+        public async Task FeatureAuthManagerMadeAtStartGuardsActions()
+        {
+            var manager = AccessControlManager<FeatureAuthorization>.Instance;
+            Assert.Same(manager, IoC.Default.Resolve<AccessControlManager<FeatureAuthorization>>());
+            // The request's user is this module's anonymous user.
+            manager.Update(new User { Id = "anonymous" }.PrincipalId(), new[] { Allow(new Read<User>(), true) });
+            using (var client = new HttpClient())
+            {
+                client.DefaultRequestHeaders.Add("X-Requested-With", "XMLHttpRequest");
+                Assert.Equal("read", await client.GetStringAsync(host.Url("/Admin/Guard/Read")));
+                var refused = await client.GetAsync(host.Url("/Admin/Guard/Edit"));
+                Assert.Equal(System.Net.HttpStatusCode.Forbidden, refused.StatusCode);
+                Assert.Contains("您没有执行当前操作所需的权限", await refused.Content.ReadAsStringAsync());
+            }
+        }
+
+        [Fact]
         public void WithAuthKeepsOnlyTheRowsTheDataPermissionAllows()
         {
             var notes = Module("Notes");

@@ -15,7 +15,8 @@ namespace Rhythm.Tests
     {
         public const string Name = "MvcModule";
 
-        // Area "Shop": its controllers live in a namespace with the segment "Shop".
+        // Area "Shop": its controllers live in a namespace with the segment "Shop"; area "Admin"
+        // likewise.
         public const string Source = @"
 using System;
 using System.Reflection;
@@ -23,6 +24,7 @@ using Microsoft.AspNetCore.Mvc;
 using NHibernate;
 using Rhythm;
 using Rhythm.Data;
+using Rhythm.Security.AccessControl;
 using Rhythm.Startup;
 using Rhythm.Web;
 using Rhythm.Web.Html;
@@ -82,7 +84,13 @@ namespace MvcModule.Web.Shop
         public static void On(Begin<InitComponent<AreaCollection>> @event)
         {
             @event.Event.Component.RegisterArea(@event.GetContext(), new ShopAreaRegistration());
+            @event.Event.Component.RegisterArea(@event.GetContext(), new MvcModule.Web.Admin.AdminAreaRegistration());
         }
+    }
+
+    public class ProbeController : RhythmControllerBase
+    {
+        public IActionResult Index() => Content(""shop"");
     }
 
     public class TracksController : RhythmControllerBase
@@ -135,6 +143,36 @@ namespace MvcModule.Web.Shop
             }
         }
     }
+}
+
+namespace MvcModule.Web.Admin
+{
+    public class AdminAreaRegistration : AreaRegistrationBase
+    {
+        public AdminAreaRegistration()
+        {
+            areaName = ""Admin"";
+        }
+
+        public override void RegisterArea()
+        {
+            MapRoute(""Admin"", ""Admin/{controller}/{action}/{id?}"");
+        }
+    }
+
+    public class ProbeController : RhythmControllerBase
+    {
+        public IActionResult Index() => Content(""admin"");
+    }
+
+    public class GuardController : FoundationControllerBase
+    {
+        [FeatureAuth(typeof(Read<User>))]
+        public IActionResult Read() => Content(""read"");
+
+        [FeatureAuth(typeof(Update<User>))]
+        public IActionResult Edit() => Content(""edited"");
+    }
 }";
     }
 
@@ -166,6 +204,15 @@ namespace MvcModule.Web.Shop
             Assert.Equal("Castle.Proxies.TracksControllerProxy", (string)json["type"]);
             Assert.True((bool)json["hasContext"]);
             Assert.True((bool)json["isCurrent"]);
+        }
+
+        [Fact]
+        public void ModuleRoutesReachOnlyTheControllersOfTheirArea()
+        {
+            Assert.Equal("shop", client.GetStringAsync(host.Url("/Shop/Probe/Index")).Result);
+            Assert.Equal("admin", client.GetStringAsync(host.Url("/Admin/Probe/Index")).Result);
+            Assert.Equal(HttpStatusCode.NotFound, client.GetAsync(host.Url("/Management/Tracks/Index")).Result.StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, client.GetAsync(host.Url("/Shop/XQuery/DataTableQuery?id=x")).Result.StatusCode);
         }
 
         [Fact]

@@ -9,6 +9,7 @@ using Rhythm.Transaction;
 using NHibernate;
 using Module = Rhythm.Modular.ModuleInfo;
 using Rhythm.ErrorHandling;
+using Rhythm.Security.AccessControl;
 
 namespace Rhythm.Business
 {
@@ -41,6 +42,15 @@ namespace Rhythm.Business
             using (context.BeginInit(serviceManager, depedency, serviceCollection))
             {
 
+            }
+            // The feature authorization of FoundationControllerBase and FeatureAuthAttribute; its
+            // init event lets processors declare their operations.
+            var featureAccess = new AccessControlManager<FeatureAuthorization>(new FeatureAuthorizationCombiner());
+            featureAccess.RegisterHandler(new FeatureAuthorizationHandler());
+            AccessControlManager<FeatureAuthorization>.Instance = featureAccess;
+            depedency.Register(featureAccess);
+            using (context.BeginInit(featureAccess, depedency))
+            {
             }
         }
         #endregion

@@ -177,6 +177,8 @@ namespace Rhythm.Startup
 			// leaves Type out of binding through its only ExcludeBindingMetadataProvider.
 			options.ModelBinderProviders.Insert(0, new CustomModelBinderProvider(new TypeModelBinder(), typeof(Type)));
 			options.ModelMetadataDetailsProviders.RemoveType<ExcludeBindingMetadataProvider>();
+			// Module routes reach only the controllers of their own area.
+			options.Conventions.Add(new Rhythm.Modular.ModuleControllerActionConstraint());
 		}
 		protected virtual void OnInitMvcAreas(IContext wc, Microsoft.AspNetCore.Routing.IRouteBuilder routeBuilder)
 		{

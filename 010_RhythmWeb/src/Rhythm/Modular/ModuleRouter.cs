@@ -35,11 +35,11 @@ namespace Rhythm.Modular
         protected override Task OnRouteMatched(RouteContext context)
         {
             var type = controllerFactory.GetControllerType(context);
-            // When no module controller matches, the request goes to the target with its route
-            // data untouched.
+            // When no controller of the route's area matches, the route does not handle the
+            // request.
             if (type == null)
             {
-                return target.RouteAsync(context);
+                return Task.CompletedTask;
             }
 
             var old = context.RouteData;
@@ -54,6 +54,8 @@ namespace Rhythm.Modular
 
             var newRouteData = new RouteData(old);
             newRouteData.Routers.Add(target);
+            // MVC selects only the actions of this type (ModuleControllerActionConstraint).
+            newRouteData.DataTokens[ModuleControllerActionConstraint.ControllerTypeKey] = type;
 
             try
             {
