@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
@@ -13,6 +14,7 @@ using Microsoft.Extensions.DependencyInjection.Extensions;
 using Rhythm.Web.Mvc;
 using Microsoft.AspNetCore.Http;
 using Rhythm.Data;
+using Rhythm.Modular;
 using Rhythm.Startup;
 using System.ComponentModel;
 using Castle.Windsor.MsDependencyInjection;
@@ -77,6 +79,13 @@ namespace Rhythm.Startup
 			builder.AddRazorOptions(options =>
 				{
 					OnConfigureMvcRazor(options);
+				})
+				// Views are compiled at run time. Options are read after PreStart has loaded the
+				// modules, whose assemblies are referenced through their copies in Storage/Dependency.
+				.AddRazorRuntimeCompilation(options =>
+				{
+					foreach (var module in ModuleManager.Modules)
+						options.AdditionalReferencePaths.Add(Path.Combine(Environment.ContentRootPath, "Storage", "Dependency", module.EntryAssembly.GetName().Name + ".dll"));
 				});
 			// Controllers are resolved from the container, where ControllerManager registers them.
 			services.Replace(ServiceDescriptor.Transient<IControllerActivator, ServiceBasedControllerActivator>());

@@ -112,8 +112,8 @@ namespace Rhythm.Text.Templating
 
         /// <summary>
         /// The runtime's trusted assemblies, Rhythm, the assemblies of the base and model types
-        /// (with their base types and type arguments) and the extra paths. The first file of a
-        /// given name wins, so an extra path never doubles a loaded assembly.
+        /// (with their base types and type arguments) and the extra paths. The first existing file
+        /// of a given name wins, so an extra path never doubles a loaded assembly.
         /// </summary>
         private static IEnumerable<string> GetReferencePaths(Type baseType, Type modelType, IEnumerable<string> assemblies)
         {
@@ -132,7 +132,7 @@ namespace Rhythm.Text.Templating
 
             var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             return paths
-                .Where(p => !string.IsNullOrEmpty(p) && names.Add(Path.GetFileName(p)))
+                .Where(p => File.Exists(p) && names.Add(Path.GetFileName(p)))
                 .ToArray();
         }
 
@@ -140,8 +140,9 @@ namespace Rhythm.Text.Templating
         {
             for (; type != null && types.Add(type); type = type.BaseType)
             {
-                // An assembly built in memory has no location and cannot be referenced.
-                paths.Add(type.Assembly.Location);
+                // An assembly loaded from bytes, such as a module's, has no location: its copy in
+                // Storage/Dependency is referenced. One built in memory has neither and is left out.
+                paths.Add(type.Assembly.Location.Length != 0 ? type.Assembly.Location : Path.Combine(AppDomainEx.CurrentDomain?.BaseDirectory ?? AppContext.BaseDirectory, "Storage", "Dependency", type.Assembly.GetName().Name + ".dll"));
 
                 if (type.HasElementType)
                     AddTypeAssemblies(type.GetElementType(), types, paths);
