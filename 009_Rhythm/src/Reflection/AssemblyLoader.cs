@@ -64,8 +64,7 @@ namespace Rhythm.Reflection
         /// </summary>
         private static Assembly LoadFromDependency(AssemblyName name)
         {
-            var baseDirectory = AppDomainEx.CurrentDomain?.BaseDirectory ?? AppContext.BaseDirectory;
-            var path = Path.Combine(baseDirectory, "Storage", "Dependency", name.Name + ".dll");
+            var path = GetDependencyPath(name.Name);
             if (!File.Exists(path))
             {
                 return null;
@@ -74,6 +73,16 @@ namespace Rhythm.Reflection
             {
                 return AssemblyLoadContext.Default.LoadFromStream(stream);
             }
+        }
+
+        /// <summary>
+        /// The copy of an assembly that module loading put in Storage/Dependency under the content
+        /// root.
+        /// </summary>
+        public static string GetDependencyPath(string assemblyName)
+        {
+            var baseDirectory = AppDomainEx.CurrentDomain?.BaseDirectory ?? AppContext.BaseDirectory;
+            return Path.Combine(baseDirectory, "Storage", "Dependency", assemblyName + ".dll");
         }
 
         private static string ReferencedBy(string referencedBy)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
@@ -85,7 +84,7 @@ namespace Rhythm.Startup
 				.AddRazorRuntimeCompilation(options =>
 				{
 					foreach (var module in ModuleManager.Modules)
-						options.AdditionalReferencePaths.Add(Path.Combine(Environment.ContentRootPath, "Storage", "Dependency", module.EntryAssembly.GetName().Name + ".dll"));
+						options.AdditionalReferencePaths.Add(Rhythm.Reflection.AssemblyLoader.GetDependencyPath(module.EntryAssembly.GetName().Name));
 				});
 			// Controllers are resolved from the container, where ControllerManager registers them.
 			services.Replace(ServiceDescriptor.Transient<IControllerActivator, ServiceBasedControllerActivator>());

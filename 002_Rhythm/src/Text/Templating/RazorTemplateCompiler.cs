@@ -142,7 +142,7 @@ namespace Rhythm.Text.Templating
             {
                 // An assembly loaded from bytes, such as a module's, has no location: its copy in
                 // Storage/Dependency is referenced. One built in memory has neither and is left out.
-                paths.Add(type.Assembly.Location.Length != 0 ? type.Assembly.Location : Path.Combine(AppDomainEx.CurrentDomain?.BaseDirectory ?? AppContext.BaseDirectory, "Storage", "Dependency", type.Assembly.GetName().Name + ".dll"));
+                paths.Add(type.Assembly.Location.Length != 0 ? type.Assembly.Location : Rhythm.Reflection.AssemblyLoader.GetDependencyPath(type.Assembly.GetName().Name));
 
                 if (type.HasElementType)
                     AddTypeAssemblies(type.GetElementType(), types, paths);
