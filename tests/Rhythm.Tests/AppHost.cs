@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.CodeAnalysis;
@@ -72,6 +73,19 @@ namespace Rhythm.Tests
         public IWebHost Host { get; }
 
         public string Url(string path) => "http://127.0.0.1:" + Port + path;
+
+        private static readonly HttpClient client = new HttpClient();
+
+        /// <summary>
+        /// The body of a GET of the path, which must succeed.
+        /// </summary>
+        public string Get(string path)
+        {
+            var response = client.GetAsync(Url(path)).Result;
+            var body = response.Content.ReadAsStringAsync().Result;
+            Assert.True(response.IsSuccessStatusCode, body);
+            return body;
+        }
 
         /// <summary>
         /// A type of a loaded module.

@@ -190,10 +190,7 @@ namespace MvcModule.Web.Admin
 
         private JObject GetJson(string path)
         {
-            var response = client.GetAsync(host.Url(path)).Result;
-            var body = response.Content.ReadAsStringAsync().Result;
-            Assert.True(response.IsSuccessStatusCode, body);
-            return JObject.Parse(body);
+            return JObject.Parse(host.Get(path));
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Net.Http;
 using Xunit;
 
 namespace Rhythm.Tests
@@ -73,8 +72,6 @@ namespace ViewProbe.Web.Home
     [Collection("Global state")]
     public class ViewTests
     {
-        private static readonly HttpClient client = new HttpClient();
-
         private readonly AppHost host;
 
         public ViewTests(AppHost host)
@@ -82,25 +79,17 @@ namespace ViewProbe.Web.Home
             this.host = host;
         }
 
-        private string Get(string path)
-        {
-            var response = client.GetAsync(host.Url(path)).Result;
-            var body = response.Content.ReadAsStringAsync().Result;
-            Assert.True(response.IsSuccessStatusCode, body);
-            return body;
-        }
-
         [Fact]
         public void TextTemplateRendersAModelOfTheModulesOwnType()
         {
-            Assert.Equal("<b>a</b><b>b</b>", Get("/Home/Hello/Template"));
+            Assert.Equal("<b>a</b><b>b</b>", host.Get("/Home/Hello/Template"));
         }
 
         [Fact]
         public void ModuleViewsUnderModulesRenderTheirOwnModel()
         {
-            Assert.Equal("<p>Plain abc</p>", Get("/Home/Hello/Plain/abc"));
-            Assert.Equal("<i>a</i><i>b</i>", Get("/Home/Hello/Typed"));
+            Assert.Equal("<p>Plain abc</p>", host.Get("/Home/Hello/Plain/abc"));
+            Assert.Equal("<i>a</i><i>b</i>", host.Get("/Home/Hello/Typed"));
         }
     }
 }
