@@ -2,6 +2,7 @@ using Exceptionless;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Hosting;
 using NLog;
 using NLog.Targets;
 using Rhythm.Logging.NLog;
@@ -77,7 +78,7 @@ namespace Rhythm.App.Web
                     continue;
                 }
 
-                if (wrapperType == type || (type.IsConstructedGenericType && wrapperType.GetGenericTypeDefinition() == type.GetGenericTypeDefinition()))
+                if (wrapperType == type || (type.IsConstructedGenericType && wrapperType.IsGenericType && wrapperType.GetGenericTypeDefinition() == type.GetGenericTypeDefinition()))
                 {
                     found = i;
                     continue;
@@ -103,7 +104,10 @@ namespace Rhythm.App.Web
             // Static files come first, so those requests are answered before the later middleware
             // runs.
             app.UseStaticFiles();
-            app.UseDeveloperExceptionPage();
+            if (Environment.IsDevelopment())
+            {
+                app.UseDeveloperExceptionPage();
+            }
 
             app.UseExceptionless(Configuration);
             // The Exceptionless queue is kept in memory, so events not yet sent are lost when the

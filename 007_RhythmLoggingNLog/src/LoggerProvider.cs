@@ -60,7 +60,7 @@ namespace Rhythm.Logging.NLog
                 var m = f.GetMethod();
                 var type = m.DeclaringType;
 
-                if (wtype == type || (type.IsConstructedGenericType && wtype.GetGenericTypeDefinition() == type.GetGenericTypeDefinition()))
+                if (wtype == type || (type.IsConstructedGenericType && wtype.IsGenericType && wtype.GetGenericTypeDefinition() == type.GetGenericTypeDefinition()))
                 {
                     first = i;
                     continue;

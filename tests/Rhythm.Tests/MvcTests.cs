@@ -266,13 +266,13 @@ namespace MvcModule.Web.Admin
         }
 
         [Fact]
-        public void UnhandledExceptionGoesThroughExceptionlessAndTheDeveloperPage()
+        public void UnhandledExceptionGoesThroughExceptionlessAndStaysOffThePage()
         {
             var id = Guid.NewGuid().ToString("N");
             var response = client.GetAsync(host.Url("/Shop/Tracks/Fail?id=" + id)).Result;
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
-            // The developer exception page shows the exception.
-            Assert.Contains("System.InvalidOperationException: Track failure " + id, response.Content.ReadAsStringAsync().Result);
+            // Outside Development no developer exception page shows the exception to the client.
+            Assert.DoesNotContain("Track failure " + id, response.Content.ReadAsStringAsync().Result);
             Assert.Contains(ExceptionlessClient.Default.Queue, e => e.Message == "Track failure " + id);
             Log.For<ExceptionlessClient>().Flush();
             var text = string.Concat(Directory.GetFiles(Path.Combine(host.ContentRoot, "App_Data", "logs")).Select(file =>
