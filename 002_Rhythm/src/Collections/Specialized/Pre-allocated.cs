@@ -131,7 +131,7 @@ namespace Rhythm.Collections.Specialized
 
         public void Clear()
         {
-            var c = GetCount();
+            var c = SpecializedListType == SpecializedListType.List ? GetCount() : this.startIndex + GetCount();
             for (var i = this.startIndex; i < c; i++)
             {
                 _bucket[i] = default(T);
@@ -222,7 +222,8 @@ namespace Rhythm.Collections.Specialized
 
         public IEnumerator<T> GetEnumerator()
         {
-            return new RangeEnumerator<T>(_bucket, 0, GetCount());
+            return new RangeEnumerator<T>(_bucket, startIndex,
+                SpecializedListType == SpecializedListType.List ? GetCount() : startIndex + GetCount());
         }
 
         public void InsertRange(int index, IEnumerable<T> collection)
@@ -245,6 +246,10 @@ namespace Rhythm.Collections.Specialized
             if (c != null)
             {
                 // if it's a list, use a fast path
+                if (index < _size)
+                {
+                    CopyToInternal(_bucket, index, _bucket, index + c.Count, _size - index);
+                }
                 CopyToInternal(c, 0, _bucket, index, c.Count);
                 _size += c.Count;
             }
@@ -261,11 +266,12 @@ namespace Rhythm.Collections.Specialized
         }
 
         /// <summary>
-        /// Copies at most destination.Length items, starting at startIndex.
+        /// Copies at most the room left in destination after destinationIndex, starting at startIndex.
         /// </summary>
         internal protected void CopyToInternal(Array destination, int destinationIndex)
         {
-            var min = Math.Min(destination.Length, GetCount());
+            var min = Math.Min(destination.Length - destinationIndex,
+                SpecializedListType == SpecializedListType.List ? GetCount() - startIndex : GetCount());
             CopyToInternal(_bucket, startIndex, destination, destinationIndex, min);
         }
 
@@ -307,7 +313,7 @@ namespace Rhythm.Collections.Specialized
                 }
                 else
                 {
-                    for (var sourceArrayIndex = sourceIndex; sourceArrayIndex < length; sourceArrayIndex++)
+                    for (var sourceArrayIndex = sourceIndex; sourceArrayIndex < sourceIndex + length; sourceArrayIndex++)
                     {
                         array.SetValue(source[sourceArrayIndex], destinationIndex++);
                     }
@@ -399,7 +405,7 @@ namespace Rhythm.Collections.Specialized
                 }
                 else
                 {
-                    for (var sourceArrayIndex = sourceIndex; sourceArrayIndex < length; sourceArrayIndex++)
+                    for (var sourceArrayIndex = sourceIndex; sourceArrayIndex < sourceIndex + length; sourceArrayIndex++)
                     {
                         array.SetValue(source[sourceArrayIndex], destinationIndex++);
                     }
@@ -408,9 +414,19 @@ namespace Rhythm.Collections.Specialized
             }
             else
             {
-                for (int i = sourceIndex, j = 0; i < length && j < length; i++, j++)
+                if (destinationIndex > sourceIndex)
                 {
-                    destination[destinationIndex + j] = source[i];
+                    for (var j = length - 1; j >= 0; j--)
+                    {
+                        destination[destinationIndex + j] = source[sourceIndex + j];
+                    }
+                }
+                else
+                {
+                    for (var j = 0; j < length; j++)
+                    {
+                        destination[destinationIndex + j] = source[sourceIndex + j];
+                    }
                 }
             }
         }

@@ -379,7 +379,7 @@ namespace Rhythm.Collections.Specialized
             }
             else
             {
-                return new RangeEnumerator<T>(this._bucket,0,GetCount());
+                return new RangeEnumerator<T>(this._bucket,startIndex,startIndex+GetCount());
             }
 
         }
