@@ -121,6 +121,7 @@ namespace Rhythm.Diagnostics
             // The cycle counter is read before the stopwatch starts and after it stops, so the
             // cycle window encloses the wall-clock window.
             var threadTimeStart = GetCycleCount();
+            var startThreadId = Thread.CurrentThread.ManagedThreadId;
             var watch = new Stopwatch();
             watch.Start();
 
@@ -143,8 +144,9 @@ namespace Rhythm.Diagnostics
             //计算该线程使用的CPU时间
             var threadTimeEnd = GetCycleCount();
 
-            // Both readings are 0 where cycle counting is unavailable, giving 0 cycles.
-            var cpuCycles = threadTimeEnd - threadTimeStart;
+            // Both readings are 0 where cycle counting is unavailable, giving 0 cycles. A run that
+            // ends on another thread also gives 0 cycles.
+            var cpuCycles = Thread.CurrentThread.ManagedThreadId == startThreadId ? threadTimeEnd - threadTimeStart : 0UL;
 
             var ts = watch.ElapsedMilliseconds;
 
