@@ -37,12 +37,15 @@ namespace Rhythm
         public Event(Event @event)
         {
             if (@event == null) { throw new ArgumentNullException(nameof(@event)); }
+            this.context = @event.context;
+            if (@event.items != null) { this.items = new Dictionary<string, object>(@event.items); }
         }
 
         [DebuggerStepThrough]
         public Event(IEvent @event)
         {
             if (@event == null) { throw new ArgumentNullException(nameof(@event)); }
+            this.context = @event.Context;
 
         }
 
