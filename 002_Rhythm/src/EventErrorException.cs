@@ -32,7 +32,7 @@ namespace Rhythm
         {
             // EventType is read first because it gives the type used to read Event.
             this.EventType = (Type)info.GetValue(nameof(this.EventType), typeof(Type));
-            this.Event = info.GetValue(nameof(this.Event), this.EventType);
+            this.Event = info.GetValue(nameof(this.Event), this.EventType ?? typeof(object));
         }
 
         public Type EventType { get; set; }
