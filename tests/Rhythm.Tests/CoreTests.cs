@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Rhythm.ErrorHandling;
 using Rhythm.EventSourcing;
 using Rhythm.Hook;
@@ -195,6 +196,9 @@ namespace Rhythm.Tests
                 CoreTestEventProcessor.Calls.Clear();
                 Assert.ThrowsAny<Exception>(() => CommandBus.Default.Dispatch<CoreTestCommand, int, string>(new CoreTestCommand { Input = -1 }, wc));
                 Assert.Equal(new[] { "OnBegin", "Process", "OnFail", "OnEnd" }, CoreTestEventProcessor.Calls);
+
+                // A caller's own async handler takes the place of Process.
+                Assert.Equal("h3", CommandBus.Default.Dispatch<CoreTestCommand, int, string>(new CoreTestCommand { Input = 3 }, wc, wc, i => Task.FromResult("h" + i)));
             }
         }
 

@@ -135,7 +135,7 @@ namespace Rhythm.EventSourcing
                 }
                 else if (t.IsFaulted)
                 {
-                    tsc.TrySetException(t.Exception);
+                    tsc.TrySetException(t.Exception.InnerExceptions);
                 }
                 else
                 {
@@ -236,6 +236,7 @@ namespace Rhythm.EventSourcing
             return new List<EventHandlerInfo>(1)
             {
                 new EventHandlerInfo(commandType, handler, Rhythm.EventSourcing.CommandHandleType.Process)
+                { IsAsync = typeof(Task).IsAssignableFrom(handler.Method.ReturnType) }
             };
         }
 
@@ -317,8 +318,8 @@ namespace Rhythm.EventSourcing
 
         /// <summary>
         /// Starts every handler in list order, then awaits the async ones in start order. Sync
-        /// handlers run to completion inside func. A Task&lt;TOutput&gt; result overwrites
-        /// command.Output, so the last async handler to return wins.
+        /// handlers run to completion inside func. For Process handlers, a Task&lt;TOutput&gt; result
+        /// overwrites command.Output, so the last async handler to return wins.
         /// </summary>
         private static async Task Call2<TCommand, TInput, TOutput>(TCommand command, IContext context, List<EventHandlerInfo> handlers,
             EventTrace<TCommand> trace, Func<TCommand, IContext, EventHandlerInfo, IEventTrace, Task> func)
@@ -358,7 +359,8 @@ namespace Rhythm.EventSourcing
                             try
                             {
                                 var r = await ta.ConfigureAwait(false);
-                                command.Output = r;
+                                if (handlers[0].HandleType == CommandHandleType.Process)
+                                    command.Output = r;
                             }
                             catch (Exception ex)
                             {
