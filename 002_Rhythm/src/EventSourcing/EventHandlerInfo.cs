@@ -181,6 +181,11 @@ namespace Rhythm.EventSourcing
                     var item = subHandlers[index];
 
                     subHandlers.RemoveAt(index);
+                    foreach (var pair in handlerContainers)
+                    {
+                        if (pair.Key != eventType && IsChild(pair.Key, eventType))
+                            pair.Value?[item.HandleType]?.Remove(item);
+                    }
                     if (handlerContainers.Count > 0)
                     {
                         // Also strips handlers inherited from parent types out of this list.
