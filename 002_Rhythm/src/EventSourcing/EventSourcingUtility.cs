@@ -47,7 +47,7 @@ namespace Rhythm.EventSourcing
 			for (int i = 0; i < types.Length; i++)
 			{
 				string name = types[i].Name;
-				if (name.Length > 13 && name.EndsWith("Processor", StringComparison.Ordinal)) list.Add(types[i]);
+				if (name.Length > 8 && name.EndsWith("Processor", StringComparison.Ordinal)) list.Add(types[i]);
 			}
 			return list;
 		}
