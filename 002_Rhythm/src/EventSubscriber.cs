@@ -70,8 +70,16 @@ namespace Rhythm
 
         void SetTrue(int index)
         {
+            if (!isStarted)
+            {
+                return;
+            }
+
+            if (!list[index])
+            {
+                trueCount++;
+            }
             list[index] = true;
-            trueCount++;
 
             // Unless the count says every slot has been hit, every slot is scanned; any unmet
             // condition stops here.
