@@ -81,7 +81,7 @@ namespace Rhythm.Hook
 
         static Type GetInvocationParamterType(Type targetType, Type returnType)
         {
-            if (returnType.IsGenericTypeDefinition)
+            if (returnType.ContainsGenericParameters)
             {
                 return null;
             }
@@ -98,7 +98,7 @@ namespace Rhythm.Hook
             {
                 throw new ArgumentException("Method " + targetType.FullName + "." + hm.Name + " can not hook, because it's not a virtual method", nameof(hook));
             }
-            if (targetMethod.ReturnType != hm.ReturnType)
+            if ((hm.IsGenericMethodDefinition && targetMethod.IsGenericMethodDefinition ? targetMethod.MakeGenericMethod(hm.GetGenericArguments()) : targetMethod).ReturnType != hm.ReturnType)
             {
                 throw new ArgumentException("Wrapper method " + hookType.FullName + "." + hm.Name + "'s ReturnType not equals to the target method's ReturnType", nameof(hook));
             }

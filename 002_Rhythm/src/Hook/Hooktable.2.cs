@@ -64,7 +64,8 @@ namespace Rhythm.Hook
                     }
                 }
             }
-            return null;
+            // A closed generic method also finds the hooks added for its definition.
+            return method.IsConstructedGenericMethod ? GetHooks(method.GetGenericMethodDefinition()) : null;
         }
 
         private static string GetMethodKeyWithReturnType(MethodInfo method)
