@@ -14,6 +14,9 @@ namespace Rhythm.Hook
 
         static readonly CultureInfo culture = CultureInfo.InvariantCulture;
 
+        // One generator, and so one proxy type cache, is shared by every call.
+        static readonly ProxyGenerator generator = new ProxyGenerator();
+
         /// <summary>
         /// 代理功能是否禁用
         /// </summary>
@@ -44,8 +47,6 @@ namespace Rhythm.Hook
             {
                 return null;
             }
-            // A new generator, and so a new proxy type cache, is created on every call.
-            ProxyGenerator generator = new ProxyGenerator();
             if (typeToProxy.IsInterface)
             {
                 return generator.CreateInterfaceProxyWithoutTarget(typeToProxy, interceptors);
@@ -66,7 +67,6 @@ namespace Rhythm.Hook
             {
                 return null;
             }
-            ProxyGenerator generator = new ProxyGenerator();
             if (typeToProxy.IsInterface)
             {
                 return generator.ProxyBuilder.CreateInterfaceProxyTypeWithoutTarget(typeToProxy, Type.EmptyTypes, ProxyGenerationOptions.Default);
@@ -87,7 +87,6 @@ namespace Rhythm.Hook
             {
                 return null;
             }
-            ProxyGenerator generator = new ProxyGenerator();
             object proxy = null;
             if (typeToProxy.IsInterface)
             {
