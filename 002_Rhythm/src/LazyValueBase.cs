@@ -96,6 +96,7 @@ namespace Rhythm
         /// </summary>
         public virtual void SetValue(T value)
         {
+            this.OnSetValue(value);
             this.cached = new Cache<T>(value);
         }
 
