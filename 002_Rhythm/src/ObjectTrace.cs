@@ -89,7 +89,7 @@ namespace Rhythm
             // A child is one level deeper and shares this trace's context. It gets its own trace
             // id and EventBus.Default rather than this trace's bus.
             var child = new ObjectTrace<TNewTarget>(this.hierarchy + 1, target, _context);
-            child._defaultCategory = defaultCategory;
+            child.DefaultCategory = defaultCategory;
 
             // The list is created for the first child, so Childs stays null for a trace without
             // children.
