@@ -124,7 +124,6 @@ namespace Rhythm.Text
 
         public static StringContent FromFile(string file, bool isLazy = true)
         {
-            var f = file;
             if (file == null)
                 throw new ArgumentNullException(nameof(file));
 
@@ -133,14 +132,14 @@ namespace Rhythm.Text
             // With isLazy false the file is read now, so a missing file throws here. A lazy
             // instance defers the read, and any exception, to the first read of Content.
             if (isLazy == false)
-                return new StringContent() { hasLoaded = true, content = Read(file) };
+                return new StringContent() { hasLoaded = true, content = Read(absFile) };
 
 
             return new StringContent()
             {
                 func = () =>
                 {
-                    return Read(f);
+                    return Read(absFile);
                 }
             };
         }
