@@ -152,9 +152,17 @@ namespace Rhythm.Threading.Tasks
                 // Only the first item calls func directly. Each later item is chained onto the
                 // previous task, so within a partition the asynchronous work runs one item after
                 // another.
-                Task<TResult> task = prevTask == null ? 
-                    func(item, localIndex, psIndex) : 
-                    prevTask.ContinueWith(() => func(item, localIndex, psIndex));
+                Task<TResult> task;
+                try
+                {
+                    task = prevTask == null ? 
+                        func(item, localIndex, psIndex) : 
+                        prevTask.ContinueWith(() => func(item, localIndex, psIndex));
+                }
+                catch (Exception ex)
+                {
+                    task = Task.FromException<TResult>(ex);
+                }
 
                 // Each item's result, or its failure, is routed to the completion source at that
                 // item's own index. This happens even though the tasks are chained.
