@@ -118,7 +118,11 @@ namespace Rhythm {
             while (parentType != null) {
                 var bProperties = parentType.GetProperties();
                 if (bProperties != null && bProperties.Length > 0) {
-                    currProperties.AddRange(bProperties);
+                    foreach (var bProperty in bProperties) {
+                        if (!currProperties.Exists(p => p.MetadataToken == bProperty.MetadataToken && p.Module == bProperty.Module)) {
+                            currProperties.Add(bProperty);
+                        }
+                    }
                 }
                 parentType = parentType.BaseType;
             }
