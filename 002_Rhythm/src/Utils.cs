@@ -95,7 +95,7 @@ namespace Rhythm
 						}
 						else
 						{
-							var upper = value.ToUpperInvariant();
+							var upper = value?.ToUpperInvariant();
 							if ("ON".Equals(upper) || "TRUE".Equals(upper))
 							{
 								result = true;
@@ -185,7 +185,7 @@ namespace Rhythm
 						}
 						break;
 					case TypeCode.String:
-						result = value.ToString();
+						result = value?.ToString();
 						break;
 					default:
 						throw new ConvertException("System.TypeCode方式只能转换基元类型，如需转换其它类型，请考虑方法的其它重载。");
