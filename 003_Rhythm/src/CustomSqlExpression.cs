@@ -71,9 +71,9 @@ namespace Rhythm
         /// </remarks>
         public override TypedValue[] GetTypedValues(ICriteria criteria, ICriteriaQuery criteriaQuery)
         {
-            // A null result means no parameter values are bound, so any values must be written
+            // An empty result means no parameter values are bound, so any values must be written
             // into the SQL text itself.
-            return null;
+            return new TypedValue[0];
         }
 
         /// <summary>
