@@ -286,6 +286,8 @@ namespace ShopModule
                     .OrderBy(p => p.Name).Skip(1).Take(2).ToList();
                 Assert.Equal(new[] { "linq-c", "linq-d" }, rows.Select(x => x.Name));
                 Assert.Equal(expected.Select(x => x.Id), rows.Select(x => x.Id));
+                Assert.Equal(new[] { "linq-b", "linq-c", "linq-d", "linq-e" }, QueryManager.Default.Where<Person>()
+                    .Where(p => p.Name.Contains("linq-") && p.Age > 10).DefaultOrderBy(p => p.Name).ToList().Select(x => x.Name));
             }
         }
 

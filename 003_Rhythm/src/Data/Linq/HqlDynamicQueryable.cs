@@ -209,7 +209,7 @@ namespace Rhythm.Data.Linq {
 			if(expression == null) {
 				throw new ArgumentNullException("expression");
 			}
-			implementor.DefaultOrderByDescending(expression);
+			implementor.DefaultOrderBy(expression);
 			return this;
 		}
 
