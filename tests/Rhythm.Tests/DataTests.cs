@@ -288,6 +288,8 @@ namespace ShopModule
                 Assert.Equal(expected.Select(x => x.Id), rows.Select(x => x.Id));
                 Assert.Equal(new[] { "linq-b", "linq-c", "linq-d", "linq-e" }, QueryManager.Default.Where<Person>()
                     .Where(p => p.Name.Contains("linq-") && p.Age > 10).DefaultOrderBy(p => p.Name).ToList().Select(x => x.Name));
+                // The database's average is fractional, not a whole number.
+                Assert.Equal(35.0, QueryManager.Default.Where<Person>().Where(p => p.Name.Contains("linq-") && p.Age > 10).Average(p => p.Age));
             }
         }
 

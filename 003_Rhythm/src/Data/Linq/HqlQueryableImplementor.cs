@@ -572,68 +572,73 @@ namespace Rhythm.Data.Linq
 
         public float Average(IQueryable<T> source, Expression<Func<T, float>> selector)
         {
-            return (float)Average<float>(selector);
+            return ToResult<float>(Average(selector)).Value;
         }
 
         public float? Average(IQueryable<T> source, Expression<Func<T, float?>> selector)
         {
-            return (float)Average<float?>(selector);
+            return ToResult<float>(Average(selector));
         }
 
         public double? Average(IQueryable<T> source, Expression<Func<T, double?>> selector)
         {
-            return (double)Average<double?>(selector);
+            return ToResult<double>(Average(selector));
         }
 
         public decimal? Average(IQueryable<T> source, Expression<Func<T, decimal?>> selector)
         {
-            return (decimal)Average<decimal?>(selector);
+            return ToResult<decimal>(Average(selector));
         }
 
         public double? Average(IQueryable<T> source, Expression<Func<T, int?>> selector)
         {
-            return (double)Average<int?>(selector);
+            return ToResult<double>(Average(selector));
         }
 
         public decimal Average(IQueryable<T> source, Expression<Func<T, decimal>> selector)
         {
-            return (decimal)Average<decimal>(selector);
+            return ToResult<decimal>(Average(selector)).Value;
         }
 
         public double Average(IQueryable<T> source, Expression<Func<T, double>> selector)
         {
-            return (double)Average<double>(selector);
+            return ToResult<double>(Average(selector)).Value;
         }
 
         public double? Average(IQueryable<T> source, Expression<Func<T, long?>> selector)
         {
-            return (double)Average<long?>(selector);
+            return ToResult<double>(Average(selector));
         }
 
         public double Average(IQueryable<T> source, Expression<Func<T, long>> selector)
         {
-            return (double)Average<long>(selector);
+            return ToResult<double>(Average(selector)).Value;
         }
 
         public double Average(IQueryable<T> source, Expression<Func<T, int>> selector)
         {
-            return (double)Average<int>(selector);
+            return ToResult<double>(Average(selector)).Value;
         }
 
         /// <summary>
         /// The selector is translated with no model type, unlike order keys, which pass modelType.
         /// The filtered default query is used, so Where conditions apply to the average.
         /// </summary>
-        private long Average<TResult>(LambdaExpression selector)
+        private object Average(LambdaExpression selector)
         {
             var property = selector.Body.ContactModelPropertyVistHierarchyExpression(null);
-            return Average<TResult>(DefaultQuery(), property);
+            return Average(DefaultQuery(), property);
         }
 
-        private long Average<TResult>(QueryInfo queryInfo, string expr)
+        private object Average(QueryInfo queryInfo, string expr)
         {
             return UT.CreateAverageQuery(queryInfo, queryProvider.Session, expr)
-                    .UniqueResult<long>();
+                    .UniqueResult<object>();
+        }
+
+        private static TValue? ToResult<TValue>(object value) where TValue : struct
+        {
+            return value == null ? (TValue?)null : (TValue)Convert.ChangeType(value, typeof(TValue));
         }
 
         public long Sum(IQueryable<long> source)
@@ -693,27 +698,27 @@ namespace Rhythm.Data.Linq
 
         public float Sum(IQueryable<T> source, Expression<Func<T, float>> selector)
         {
-            return (float)Sum<float>(selector);
+            return ToResult<float>(SumResult(selector)).GetValueOrDefault();
         }
 
         public float? Sum(IQueryable<T> source, Expression<Func<T, float?>> selector)
         {
-            return (float)Sum<float?>(selector);
+            return ToResult<float>(SumResult(selector)).GetValueOrDefault();
         }
 
         public decimal? Sum(IQueryable<T> source, Expression<Func<T, decimal?>> selector)
         {
-            return (decimal)Sum<decimal?>(selector);
+            return ToResult<decimal>(SumResult(selector)).GetValueOrDefault();
         }
 
         public decimal Sum(IQueryable<T> source, Expression<Func<T, decimal>> selector)
         {
-            return (decimal)Sum<decimal?>(selector);
+            return ToResult<decimal>(SumResult(selector)).GetValueOrDefault();
         }
 
         public double? Sum(IQueryable<T> source, Expression<Func<T, double?>> selector)
         {
-            return (double)Sum<double>(selector);
+            return ToResult<double>(SumResult(selector)).GetValueOrDefault();
         }
 
         public int Sum(IQueryable<T> source, Expression<Func<T, int>> selector)
@@ -723,7 +728,7 @@ namespace Rhythm.Data.Linq
 
         public double Sum(IQueryable<T> source, Expression<Func<T, double>> selector)
         {
-            return (double)Sum<double>(selector);
+            return ToResult<double>(SumResult(selector)).GetValueOrDefault();
         }
 
         public long Sum(IQueryable<T> source, Expression<Func<T, long>> selector)
@@ -750,6 +755,12 @@ namespace Rhythm.Data.Linq
         {
             return UT.CreateSumQuery(queryInfo, queryProvider.Session, expr)
                                         .UniqueResult<long>();
+        }
+
+        private object SumResult(LambdaExpression selector)
+        {
+            var property = selector.Body.ContactModelPropertyVistHierarchyExpression(null);
+            return UT.CreateSumQuery(DefaultQuery(), queryProvider.Session, property).UniqueResult<object>();
         }
 
         public T Max(IQueryable<T> source)
