@@ -164,7 +164,7 @@ namespace Rhythm.Data.Linq {
 			if(filters == null) {
 				throw new ArgumentNullException("filters");
 			}
-			for(var i = 0; i < filters.list.Count; i++) {
+			for(int i = 0, n = filters.list.Count; i < n; i++) {
 				var filter = filters.list[i];
 				this.Add(filter, (filter.JunctionType ?? JunctionType.And));
 			}
