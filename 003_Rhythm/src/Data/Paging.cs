@@ -96,6 +96,7 @@ namespace Rhythm.Data
             }
 
             this.maxTakeCount = maxTakeCount;
+            this.MaxTakeCount = maxTakeCount;
             this.PageSize = pageSize;
             this.PageNumber = pageNumber;
         }
@@ -152,7 +153,7 @@ namespace Rhythm.Data
 
                 // The page size is capped at the stored maximum, e.g. 5000 with a maximum of 1000
                 // becomes 1000; the capped value also becomes TakeCount.
-                this.pageSize = value > this.maxTakeCount ? this.maxTakeCount : value;
+                this.pageSize = this.maxTakeCount > 0 && value > this.maxTakeCount ? this.maxTakeCount : value;
                 this.takeCount = this.pageSize;
             }
         }
@@ -179,10 +180,10 @@ namespace Rhythm.Data
                     throw new ArgumentException("Skip must greater than zero", nameof(value));
                 }
 
-                // The page number is derived by integer division, e.g. skip 45 with take 20 gives
-                // 2, and an offset of 0 gives 0. TakeCount must already be set, or this divides by
+                // The 1-based page number is derived by integer division, e.g. skip 40 with take 20
+                // gives 3, and an offset of 0 gives 1. TakeCount must already be set, or this divides by
                 // zero.
-                this.pageNumber = value == 0 ? 0 : value / this.takeCount;
+                this.pageNumber = value / this.takeCount + 1;
                 this.skip = value;
             }
         }
