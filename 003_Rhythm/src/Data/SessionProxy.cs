@@ -599,13 +599,13 @@ namespace Rhythm.Data
 
         /// <summary>
         /// Explicit implementation for the stateless-session interface. The batch size is applied
-        /// to the wrapped session, but this always returns null instead of a session, so callers
-        /// going through IStatelessSession cannot chain on the result.
+        /// to the wrapped session and the proxy itself is returned, so callers going through
+        /// IStatelessSession can chain on the result.
         /// </summary>
         IStatelessSession IStatelessSession.SetBatchSize(int batchSize)
         {
             _target.SetBatchSize(batchSize);
-            return null;
+            return this;
         }
 
         public   ICriteria CreateCriteria<T>() where T : class
