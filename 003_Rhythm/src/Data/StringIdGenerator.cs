@@ -24,9 +24,9 @@ namespace Rhythm.Data {
         public string Generate(DateTime time) {
             var seq = Interlocked.Increment(ref idSeq);
             // The sequence wraps after 9000, so ids repeat if more than 9000 are made within one
-            // second; threads that pass 9000 together may all reset it.
+            // second; only the last thread to pass 9000 resets it.
             if (seq > 9000) {
-                Interlocked.Exchange(ref idSeq, 1);
+                Interlocked.CompareExchange(ref idSeq, 1, seq);
                 return Generate(time);
             }
             return $"{time.ToString("yyyyMMddHHmmss")}{seq.ToString("0000")}";
