@@ -30,8 +30,8 @@ namespace Rhythm
 
         public ExtentedCriteriaQuery(NHibernateRepository<T> repository)
         {
-            // The criteria comes from the repository once, so every terminal call on this instance
-            // runs against the same ICriteria object.
+            // The criteria comes from the repository once, and every terminal call on this instance
+            // works on its own copy of that ICriteria object.
             this.rootCriteria = repository.CreateCriteria();
         }
 
@@ -413,18 +413,18 @@ namespace Rhythm
         }
 
         /// <summary>
-        /// Each call adds rootCriterion to the shared criteria again, so a second terminal call on
-        /// one instance repeats the condition, and the orders from SetOrder build up in the same
-        /// way.
+        /// Each call clones the shared criteria and adds rootCriterion to the copy, so a second
+        /// terminal call on one instance does not repeat the condition, orders or paging.
         /// </summary>
         private NHibernate.ICriteria GetCriteria()
         {
+            var criteria = (NHibernate.ICriteria)this.rootCriteria.Clone();
             if (rootCriterion != null)
             {
-                this.rootCriteria.Add(rootCriterion);
+                criteria.Add(rootCriterion);
             }
 
-            return this.rootCriteria;
+            return criteria;
         }
 
         public override string ToString()

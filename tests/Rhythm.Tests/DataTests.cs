@@ -269,6 +269,11 @@ namespace ShopModule
                     Assert.Equal(3, result.Pagination.Total);
                     Assert.Equal(new[] { "adv-bobby", "adv-bob" }, result.Items.Select(x => x.Name));
                 }
+
+                // A criteria query gives every match again on a second call.
+                var query = new ExtentedCriteriaQuery<Person>((NHibernateRepository<Person>)RepositoryManager.Default.Current.For<Person>()).And(p => p.Level == 3).OrderBy(p => p.Age);
+                Assert.Equal("adv-ann", query.FirstOrDefault().Name);
+                Assert.Equal(5, query.List().Count);
             }
         }
 
