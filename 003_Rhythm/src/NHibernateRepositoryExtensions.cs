@@ -32,7 +32,7 @@ namespace Rhythm
         /// <returns></returns>
         [Obsolete("Use RepositoryContextManager instead")]
         public static IDisposable BeginSessionLifecycleIfNeeded<T>(this IRepository<T> repository, IContext context = null) where T : class
-            => ((INHibernateRepository<T>)repository).BeginSessionLifecycleIfNeeded(null);
+            => ((INHibernateRepository<T>)repository).BeginSessionLifecycleIfNeeded(context);
 
         /// <summary>
         /// WorkContext.Current contains a ISession stored in WorkContext.Current.WorkContext
