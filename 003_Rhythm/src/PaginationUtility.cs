@@ -20,8 +20,8 @@ namespace Rhythm {
         private static readonly CultureInfo culture = CultureInfo.InvariantCulture;
 
         /// <summary>
-        /// Per-name regex cache for custom parameter names; a plain Dictionary, so concurrent
-        /// writers are possible and the write below swallows any exception.
+        /// Per-name regex cache for custom parameter names; a plain Dictionary, accessed only
+        /// under a lock on itself, and the write below swallows any exception.
         /// </summary>
         private static readonly Dictionary<string, Regex> parameterRegexCache = new Dictionary<string, Regex>(10);
 
@@ -95,15 +95,19 @@ namespace Rhythm {
 
             // A caller-supplied regex skips the cache. The name is inserted into the pattern
             // unescaped, so it must be regex-safe and a valid group name.
-            if (regex == null && !parameterRegexCache.TryGetValue(parameterName, out regex)) {
-                regex = new Regex(StringUtility.Format(@"(?<{0}>{0})&|(?<{0}>{0})$|(?<{0}>{0})=([^&])*", parameterName), RegexOptions.Compiled);
-                try {
-                    // Bounds the cache by emptying it entirely once it holds more than 1000 names.
-                    if (parameterRegexCache.Count > 1000) {
-                        parameterRegexCache.Clear();
+            if (regex == null) {
+                lock (parameterRegexCache) {
+                    if (!parameterRegexCache.TryGetValue(parameterName, out regex)) {
+                        regex = new Regex(StringUtility.Format(@"(?<{0}>{0})&|(?<{0}>{0})$|(?<{0}>{0})=([^&])*", parameterName), RegexOptions.Compiled);
+                        try {
+                            // Bounds the cache by emptying it entirely once it holds more than 1000 names.
+                            if (parameterRegexCache.Count > 1000) {
+                                parameterRegexCache.Clear();
+                            }
+                            parameterRegexCache[parameterName] = regex;
+                        } catch { }
                     }
-                    parameterRegexCache[parameterName] = regex;
-                } catch { }
+                }
             }
             bool parameterMatched = false;
             string valueString = parameterValue.ToString(culture);
