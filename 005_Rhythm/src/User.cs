@@ -128,13 +128,12 @@ namespace Rhythm
         }
 
         /// <summary>
-        /// The hash uses Id while Equals uses Username, so equal users with different Ids land in
-        /// different hash buckets.
+        /// The hash uses Username, matching Equals, so equal users land in the same hash bucket.
         /// </summary>
         public override int GetHashCode()
         {
-            if (Id != null)
-                return Id.GetHashCode();
+            if (Username != null)
+                return Username.GetHashCode();
 
             return 0;
         }
