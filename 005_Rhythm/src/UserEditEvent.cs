@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using Newtonsoft.Json;
 using Rhythm.Membership;
 
 namespace Rhythm
@@ -31,6 +32,7 @@ namespace Rhythm
             /// A clear-text password is carried on this entry.
             /// </summary>
             [Display(Name = "密码")]
+            [JsonIgnore]
             public string PasswordClearText { get; set; }
         }
     }
