@@ -59,12 +59,12 @@ namespace Rhythm
             return true;
         }
         /// <summary>
-        /// Looks a user up only when HttpContext.User is null; once a principal is attached, null
-        /// is returned.
+        /// Looks a user up only when HttpContext.User carries no authenticated identity; once an
+        /// authenticated principal is attached, null is returned.
         /// </summary>
         internal static User GetValue(HttpContext context, IMembershipService membershipService)
         {
-            if (context.User == null)
+            if (context.User?.Identity?.IsAuthenticated != true)
             {
                 // The header or cookie name is tried first and the request body only when it
                 // yields null.
