@@ -40,7 +40,7 @@ namespace Rhythm
         /// </summary>
         public override string Message
         {
-            get { return StringUtility.Format("用户 {0}({1}) 注册", Output.Username(), Output.UserId().ToStringInvariant()); }
+            get { return Output == null ? "用户注册" : StringUtility.Format("用户 {0}({1}) 注册", Output.Username(), Output.UserId().ToStringInvariant()); }
         }
     }
 }
