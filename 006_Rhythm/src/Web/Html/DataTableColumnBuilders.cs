@@ -183,11 +183,16 @@ namespace Rhythm.Web.Html
         /// </summary>
         public DataTableColumnSetOptions<TModel> Build()
         {
-            // Key and nav columns are already built by their Add methods, so this builds the key
-            // column a second time.
+            // The key column is already built by its Add method, so this builds it a second time;
+            // the nav column is built only here.
             if (KeyColumn != null)
             {
                 KeyColumn.Build();
+            }
+
+            if (NavColumn != null)
+            {
+                NavColumn.Build();
             }
 
             var dataColumns = DataColumns;
@@ -240,9 +245,9 @@ namespace Rhythm.Web.Html
         public DataTableNormalColumnBuilder<TModel, TProperty> AddNavColumn<TProperty>(Expression<Func<TModel, TProperty>> expression)
         {
             var b = new DataTableNormalColumnBuilder<TModel, TProperty>(expression);
-            // Built at once and not built again, so Url, Output, Title or pipelines set later on
-            // the returned builder never reach Output.
-            options.NavColumn = b.options.Build();
+            // Not built here; DataTableColumnSetOptions.Build builds it after the fluent calls are
+            // made.
+            options.NavColumn = b.options;
             return b;
         }
 
@@ -403,8 +408,8 @@ namespace Rhythm.Web.Html
         /// </summary>
         public DataTableNormalColumnBuilder<TModel, TProperty> Tooltip(Func<TModel, string> outputFunc)
         {
-            // With TooltipOutputDefault set, Build replaces this function with the raw output.
-            options.TooltipOutputDefault = true;
+            // TooltipOutputDefault is cleared, so Build keeps this function.
+            options.TooltipOutputDefault = false;
             options.Tooltip = outputFunc;
             return this;
         }
