@@ -39,6 +39,8 @@ namespace Rhythm.Logging.NLog
         {
             if (invariantCulture == null)
                 invariantCulture = CultureInfo.InvariantCulture;
+            log = global::NLog.LogManager.GetLogger(selfType.FullName);
+            name = log.Name;
         }
 
         public NLogLoggerProxy(global::NLog.Logger actualLog)
@@ -1112,7 +1114,7 @@ namespace Rhythm.Logging.NLog
         #endregion
 
         /// <summary>
-        /// Set only by the logger constructor, and read by every level check and write.
+        /// Set only by the constructors, and read by every level check and write.
         /// </summary>
         private global::NLog.Logger log;
 
