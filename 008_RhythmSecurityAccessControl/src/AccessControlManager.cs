@@ -135,13 +135,16 @@ namespace Rhythm.Security.AccessControl
 
 		/// <summary>
 		/// While the task is pending, readers block on updateTask. If the task fails, updateTask
-		/// keeps pointing at the faulted task, so later readers' Wait throws.
+		/// is cleared, so later readers use the map that is still in place.
 		/// </summary>
 		public async Task UpdateAsync(Task<Dictionary<string,List<Permission>>> task,IContext wc)
 		{
 			updateTask=task;
-			Update(await task);
-			updateTask=null;
+			try {
+				Update(await task);
+			} finally {
+				updateTask=null;
+			}
 		}
 
 		/// <summary>
@@ -155,6 +158,7 @@ namespace Rhythm.Security.AccessControl
 				Update(await task);
 				updateTask=null;
 			} catch (Exception e) {
+				updateTask=null;
 				var ex=new TaskException(task,"Error AccessControlManager UpdateAsync"+TaskException.GetTaskErrorMessage(task),e);
 				logger.Error(ex.Message, ex);
 				throw ex;
