@@ -34,6 +34,8 @@ namespace Rhythm.Security.AccessControl
 
 		private bool cacheEnabled;
 
+		private readonly object updateLock=new object();
+
 
 		internal List<PermissionHandlerEntry<TAuthorization>> handlers = new List<PermissionHandlerEntry<TAuthorization>>();
 
@@ -64,8 +66,23 @@ namespace Rhythm.Security.AccessControl
 		/// </summary>
 		public void Update(PermissionSet ps)
 		{
-			this.ps=ps;
-			resultCacheMap=new ConcurrentDictionary<IOperation, TAuthorization> ();
+			lock(updateLock)
+			{
+				this.ps=ps;
+				resultCacheMap=new ConcurrentDictionary<IOperation, TAuthorization> ();
+			}
+		}
+
+		private void CacheResult(IOperation actionDef,Permission permission,TAuthorization result)
+		{
+			lock(updateLock)
+			{
+				Permission current;
+				if(ps!=null && ps.TryGetPermission(actionDef,out current) && object.Equals(current,permission))
+				{
+					resultCacheMap.TryAdd(actionDef,result);
+				}
+			}
 		}
 
 
@@ -159,7 +176,7 @@ namespace Rhythm.Security.AccessControl
 			{
 				// TryAdd keeps the first result when two threads compute the same operation at the
 				// same time.
-				resultCacheMap.TryAdd(actionDef,result);
+				CacheResult(actionDef,permission,result);
 			}
 
 			return result;
@@ -235,7 +252,7 @@ namespace Rhythm.Security.AccessControl
 
 			if(CacheEnabled)
 			{
-				resultCacheMap.TryAdd(actionDef,result);
+				CacheResult(actionDef,permission,result);
 			}
 
 			return result;
