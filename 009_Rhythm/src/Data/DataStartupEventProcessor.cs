@@ -86,7 +86,7 @@ namespace Rhythm.Data
             // Session factories are built in parallel, but ISession registration below runs
             // sequentially on the awaited results.
             foreach (var initDatabasedatabase in await Task.WhenAll(
-                list.PartitionExecute((database, i, j) => Task.Run(() => InitDatabaseInstance(context, database))))
+                list.PartitionExecute((database, i, j) => Task.Run(() => InitDatabaseInstance(context, database)))).ConfigureAwait(false)
             )
             {
                 var sessionLazyFactory = initDatabasedatabase.SessionLazyFactory;
