@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 
 namespace Rhythm.IO
 {
@@ -15,7 +16,7 @@ namespace Rhythm.IO
         /// <summary>
         /// Each AddRange call replaces the whole map, so only the latest set of files is kept.
         /// </summary>
-        public async void AddRangeAsync(FileInfoExtra[] files)
+        public async Task AddRangeAsync(FileInfoExtra[] files)
         {
             if (dic == null)
                 dic = new Dictionary<string, string>(files.Length + 10);
