@@ -18,7 +18,7 @@ namespace Rhythm.Modular
 {
     public static class ModuleLoader
     {
-        private static ILogger logger;
+        private static ILogger logger = Log.For(typeof(ModuleManager));
 
         public static async Task<ModuleLoadResult> InitializeAsync()
         {
