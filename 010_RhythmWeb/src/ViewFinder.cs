@@ -40,10 +40,13 @@ namespace Rhythm.Web
 		{
 			for (int i = 0; i < viewVirtualPaths.Length; i++)
 			{
-				var result = FindView(viewVirtualPaths[i], controllerContext, displayModeProvider, throwIfNotFound);
+				var result = FindView(viewVirtualPaths[i], controllerContext, displayModeProvider, false);
 				if (result != null)
 					return result;
 			}
+
+			if (throwIfNotFound)
+				throw new FileNotFoundException("view not found in '" + string.Join("', '", viewVirtualPaths) + "'.");
 
 			return null;
 		}
@@ -58,16 +61,20 @@ namespace Rhythm.Web
 
 			var isMono = Runtime.IsMono;
 			if (!Exists(viewVirtualPath, throwIfNotFound, isMono))
+			{
+				if (throwIfNotFound)
+					throw new FileNotFoundException("view '" + viewVirtualPath + "' not found.", viewVirtualPath);
 				return null;
+			}
 
 			return viewVirtualPath;
 		}
 
 		public static bool Exists(string viewVirtualPath, bool throwIfNotFound, bool isMono)
 		{
-			// Drops the first two characters, so paths are expected in "~/Views/x.cshtml" form.
+			// Drops the leading "/" of "/Views/x.cshtml", otherwise the first two characters of "~/Views/x.cshtml".
 			// throwIfNotFound and isMono do not change the result.
-			return File.Exists(Path.Combine(baseDir, viewVirtualPath.Substring(2)));
+			return File.Exists(Path.Combine(baseDir, viewVirtualPath.Substring(viewVirtualPath.StartsWith("/") ? 1 : 2)));
 		}
 
 
