@@ -34,7 +34,7 @@ namespace Rhythm
         /// <returns></returns>
         public static IQuery SetPage(this IQuery query, int page, int pageSize)
         {
-            // Pages at or below 1 map to offset 0. Page 3 of size 10 skips 30 rows.
+            // Pages at or below 1 map to offset 0. Page 3 of size 10 skips 20 rows.
             query.SetFirstResult((page <= 1 ? 0 : page - 1) * pageSize);
             query.SetMaxResults(pageSize);
 
