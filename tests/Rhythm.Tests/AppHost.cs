@@ -21,7 +21,7 @@ namespace Rhythm.Tests
         public AppHost()
         {
             ContentRoot = Path.Combine(Path.GetTempPath(), "rhythm-test-" + Guid.NewGuid().ToString("N"));
-            CopyDirectory(Path.Combine(RepositoryRoot, "001_RhythmAppWeb", "App_Data", "config"), Path.Combine(ContentRoot, "App_Data", "config"));
+            CopyDirectory(Path.Combine(RepositoryRoot, "Rhythm.App.Web", "App_Data", "config"), Path.Combine(ContentRoot, "App_Data", "config"));
             // Each class named *ModuleSource holds a module: its Name, its C# Source and, optionally,
             // Files to put in its folder.
             foreach (var type in typeof(AppHost).Assembly.GetTypes().Where(t => t.Name.EndsWith("ModuleSource", StringComparison.Ordinal)))

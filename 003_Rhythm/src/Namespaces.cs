@@ -1,7 +1,0 @@
-// Namespaces that files of this part import but take nothing from; declared so that their using
-// directives compile (see README).
-namespace Rhythm.Core.Hosting { }
-namespace Rhythm.Extensions { }
-namespace Rhythm.Extension { }
-namespace Rhythm.Domains { }
-namespace Rhythm.Debugging { }
