@@ -116,7 +116,7 @@ namespace Rhythm
 		IList<object> IXQueryProvider.List(int firstResult, int maxResults)
 		{
 			IQuery query = Session.CreateQuery(queryAllString);
-			QueryExtensions2.Limit(query, firstResult, maxResults);
+			NHibernateQueryExtensions.Limit(query, firstResult, maxResults);
 			return query.List<object>();
 		}
 

@@ -692,14 +692,14 @@ namespace Rhythm
 		protected internal IList<T> List(string queryString, int firstResult, int maxResults)
 		{
 			IQuery query = Session.CreateQuery(queryString);
-			QueryExtensions2.Limit(query, firstResult, maxResults);
+			NHibernateQueryExtensions.Limit(query, firstResult, maxResults);
 			return query.List<T>();
 		}
 
 		public virtual IList<T> List(int firstResult, int maxResults)
 		{
 			IQuery query = Session.CreateQuery(queryAllString);
-			QueryExtensions2.Limit(query, firstResult, maxResults);
+			NHibernateQueryExtensions.Limit(query, firstResult, maxResults);
 			return query.List<T>();
 		}
 

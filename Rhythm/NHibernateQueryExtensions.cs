@@ -9,7 +9,7 @@ namespace Rhythm
     /// <summary>
     /// 查询扩展 
     /// </summary>
-    internal static class QueryExtensions2
+    internal static class NHibernateQueryExtensions
     {
 
 
