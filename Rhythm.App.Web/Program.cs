@@ -82,9 +82,7 @@ namespace Rhythm.App.Web
         {
             var builder = new ConfigurationBuilder();
             // A null args array is treated as empty, giving a configuration with no keys.
-            var configuration = builder.AddCommandLine(args ?? new string[0]).Build();
-
-            return configuration;
+            return builder.AddCommandLine(args ?? new string[0]).Build();
         }
     }
 }

@@ -376,8 +376,7 @@ namespace Rhythm
             var contents = q.Future<T>();
 
             // When the total is zero the page contents are passed as null, not as an empty list.
-            var paginatedResult = new PaginatedResult<T>(page, pageSize, total, total > 0 ? contents as IList<T> ?? contents.ToList() : null);
-            return paginatedResult;
+            return new PaginatedResult<T>(page, pageSize, total, total > 0 ? contents as IList<T> ?? contents.ToList() : null);
         }
 
         public IList<T> List(int skipCount, int takeCount)

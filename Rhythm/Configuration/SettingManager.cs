@@ -129,8 +129,7 @@ namespace Rhythm.Configuration
             {
                 try
                 {
-                    var cfg = JsonConvert.DeserializeObject<TSetting>(setting.ValueJson);
-                    return cfg;
+                    return JsonConvert.DeserializeObject<TSetting>(setting.ValueJson);
                 }
                 catch (Exception exp)
                 {

@@ -417,8 +417,7 @@ namespace Rhythm.EventSourcing
                 {
                     try
                     {
-                        var task = tHandler(command, context, trace);
-                        return task;
+                        return tHandler(command, context, trace);
                     }
                     catch (Exception e)
                     {
@@ -429,8 +428,7 @@ namespace Rhythm.EventSourcing
                 {
                     try
                     {
-                        var task = sHandler(command.Input);
-                        return task;
+                        return sHandler(command.Input);
                     }
                     catch (Exception e)
                     {
@@ -443,9 +441,7 @@ namespace Rhythm.EventSourcing
                     {
                         // Cast to IEvent, so a wrapped handler needs the command to also implement
                         // IEvent, or this throws InvalidCastException.
-                        var task = (Task)wHandler(new WrapprdHandlerArgument() { Event = (IEvent)command, Trace = trace, Context = context });
-
-                        return task;
+                        return (Task)wHandler(new WrapprdHandlerArgument() { Event = (IEvent)command, Trace = trace, Context = context });
                     }
                     catch (Exception e)
                     {

@@ -150,8 +150,7 @@ namespace Rhythm.Globalization
 
         private static string GetBaseDir(ModuleInfo md)
         {
-            var baseDirStr = System.IO.Path.Combine(md.Directory.FullName, "Resource", "Localization");
-            return baseDirStr;
+            return System.IO.Path.Combine(md.Directory.FullName, "Resource", "Localization");
         }
 
         /// <summary>

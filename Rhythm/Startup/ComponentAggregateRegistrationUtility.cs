@@ -16,8 +16,7 @@ namespace Rhythm.Startup
         public static ComponentAggregateRegistration<T> CreateAggregateRegistration<T>(Dictionary<string, T> instances)
         {
 			// Wraps the given instances directly, with capacity 0 and the flag false.
-			var reg = new ComponentAggregateRegistration<T>(instances, false, 0);
-			return reg;
+			return new ComponentAggregateRegistration<T>(instances, false, 0);
 		}
 
 		/// <summary>

@@ -36,8 +36,7 @@ namespace Rhythm.Data.Linq {
 		/// Clones this instance.
 		/// </summary>
 		public HqlWhereCollection Clone() {
-			var r = new HqlWhereCollection(this);
-			return r;
+			return new HqlWhereCollection(this);
 		}
 
 		object ICloneable.Clone() {

@@ -332,9 +332,7 @@ namespace Rhythm.Data.Linq {
             var v = new ExpressionToHqlTranslator(prefix);
             v.Translate(filter);
 
-            var hqlWhere = new HqlWhere(v.WhereClause, v.Patameters);
-
-            return hqlWhere;
+            return new HqlWhere(v.WhereClause, v.Patameters);
         }
 
         /// <summary>

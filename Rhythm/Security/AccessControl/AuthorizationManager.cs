@@ -125,9 +125,7 @@ namespace Rhythm.Security.AccessControl
 
 
 
-           var s= this.Process<TResource> (actionDef, permission, state);
-
-            return s;
+           return this.Process<TResource> (actionDef, permission, state);
 
 
 		}
@@ -200,9 +198,7 @@ namespace Rhythm.Security.AccessControl
 				return default(TAuthorization);
 			}
 
-            var s=this.Process (actionDef, permission, state);
-
-            return s;
+            return this.Process (actionDef, permission, state);
 
 		}
 
