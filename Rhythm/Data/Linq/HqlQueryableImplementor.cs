@@ -693,74 +693,68 @@ namespace Rhythm.Data.Linq
 
         public long? Sum(IQueryable<T> source, Expression<Func<T, long?>> selector)
         {
-            return Sum<long?>(selector);
+            return ToResult<long>(Sum(selector)).GetValueOrDefault();
         }
 
         public float Sum(IQueryable<T> source, Expression<Func<T, float>> selector)
         {
-            return ToResult<float>(SumResult(selector)).GetValueOrDefault();
+            return ToResult<float>(Sum(selector)).GetValueOrDefault();
         }
 
         public float? Sum(IQueryable<T> source, Expression<Func<T, float?>> selector)
         {
-            return ToResult<float>(SumResult(selector)).GetValueOrDefault();
+            return ToResult<float>(Sum(selector)).GetValueOrDefault();
         }
 
         public decimal? Sum(IQueryable<T> source, Expression<Func<T, decimal?>> selector)
         {
-            return ToResult<decimal>(SumResult(selector)).GetValueOrDefault();
+            return ToResult<decimal>(Sum(selector)).GetValueOrDefault();
         }
 
         public decimal Sum(IQueryable<T> source, Expression<Func<T, decimal>> selector)
         {
-            return ToResult<decimal>(SumResult(selector)).GetValueOrDefault();
+            return ToResult<decimal>(Sum(selector)).GetValueOrDefault();
         }
 
         public double? Sum(IQueryable<T> source, Expression<Func<T, double?>> selector)
         {
-            return ToResult<double>(SumResult(selector)).GetValueOrDefault();
+            return ToResult<double>(Sum(selector)).GetValueOrDefault();
         }
 
         public int Sum(IQueryable<T> source, Expression<Func<T, int>> selector)
         {
-            return (int)Sum<int>(selector);
+            return (int)ToResult<long>(Sum(selector)).GetValueOrDefault();
         }
 
         public double Sum(IQueryable<T> source, Expression<Func<T, double>> selector)
         {
-            return ToResult<double>(SumResult(selector)).GetValueOrDefault();
+            return ToResult<double>(Sum(selector)).GetValueOrDefault();
         }
 
         public long Sum(IQueryable<T> source, Expression<Func<T, long>> selector)
         {
-            return (long)Sum<long>(selector);
+            return ToResult<long>(Sum(selector)).GetValueOrDefault();
         }
 
         public int? Sum(IQueryable<T> source, Expression<Func<T, int?>> selector)
         {
-            return (int)Sum<int>(selector);
+            return (int)ToResult<long>(Sum(selector)).GetValueOrDefault();
         }
 
         /// <summary>
         /// The selector is translated the same way as for Average and runs against the cached
         /// default query, so current filters apply.
         /// </summary>
-        private long Sum<TResult>(LambdaExpression selector)
+        private object Sum(LambdaExpression selector)
         {
             var property = selector.Body.ContactModelPropertyVistHierarchyExpression(null);
-            return Sum<TResult>(DefaultQuery(), property);
+            return Sum(DefaultQuery(), property);
         }
 
-        private long Sum<TResult>(QueryInfo queryInfo, string expr)
+        private object Sum(QueryInfo queryInfo, string expr)
         {
             return UT.CreateSumQuery(queryInfo, queryProvider.Session, expr)
-                                        .UniqueResult<long>();
-        }
-
-        private object SumResult(LambdaExpression selector)
-        {
-            var property = selector.Body.ContactModelPropertyVistHierarchyExpression(null);
-            return UT.CreateSumQuery(DefaultQuery(), queryProvider.Session, property).UniqueResult<object>();
+                                        .UniqueResult<object>();
         }
 
         public T Max(IQueryable<T> source)
