@@ -40,50 +40,59 @@ namespace Rhythm
 
 		/// <summary>
 		/// Adds pairs of neighbouring criterions, each as its own restriction, skipping null
-		/// right-hand items (trailing null items are left out); junctions beyond the array default to AND and end the loop. A null
+		/// items (a non-null item left without a neighbour stands alone); junctions[i] joins item i
+		/// to the next non-null one. Junctions beyond the array default to AND and end the loop. A null
 		/// junction or an unknown word also means AND.
 		/// </summary>
 		protected internal static void AddJunctions(ICriteria criteria, AbstractCriterion[] criterions, string[] junctions)
 		{
-			if (criterions.Length == 1)
+			int start = 0;
+			while (criterions[start] == null && start < criterions.Length - 1)
 			{
-				criteria.Add(criterions[0]);
+				start++;
+			}
+			if (criterions.Length - start == 1)
+			{
+				if (criterions[start] != null)
+				{
+					criteria.Add(criterions[start]);
+				}
 				return;
 			}
-			for (int i = 0; i < criterions.Length - 1; i++)
+			for (int i = start; i < criterions.Length - 1; i++)
 			{
 				int left = i;
 				AbstractCriterion right = criterions[i + 1];
-				while (right == null && i < criterions.Length - 1)
+				while (right == null && i < criterions.Length - 2)
 				{
 					i++;
-					right = criterions[i];
+					right = criterions[i + 1];
 				}
 				if (right == null)
 				{
 					// Only null items are left: the first item stands alone, a later one is in its pair already.
-					if (left == 0)
+					if (left == start)
 					{
-						criteria.Add(criterions[0]);
+						criteria.Add(criterions[start]);
 					}
 					break;
 				}
-				if (i >= junctions.Length)
+				if (left >= junctions.Length)
 				{
-					criteria.Add(Restrictions.And(criterions[i], right));
+					criteria.Add(Restrictions.And(criterions[left], right));
 					break;
 				}
 
-				switch ((junctions[i] ?? "AND").ToUpper(InvariantCulture))
+				switch ((junctions[left] ?? "AND").ToUpper(InvariantCulture))
 				{
 					case "AND":
-						criteria.Add(Restrictions.And(criterions[i], right));
+						criteria.Add(Restrictions.And(criterions[left], right));
 						break;
 					case "OR":
-						criteria.Add(Restrictions.Or(criterions[i], right));
+						criteria.Add(Restrictions.Or(criterions[left], right));
 						break;
 					default:
-						criteria.Add(Restrictions.And(criterions[i], right));
+						criteria.Add(Restrictions.And(criterions[left], right));
 						break;
 				}
 			}

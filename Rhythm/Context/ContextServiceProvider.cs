@@ -123,8 +123,9 @@ namespace Rhythm.Context
         }
 
         /// <summary>
-        /// Throws ObjectDisposedException after disposal. An entry not yet created is replaced by a newly created value, a created entry
-        /// is returned as is, and a missing key gets a new value stored under it.
+        /// Throws ObjectDisposedException after disposal. An entry not yet created keeps its own lazy
+        /// value, now marked created, a created entry is returned as is, and a missing key gets a new
+        /// value stored under it.
         /// </summary>
         private bool TryGet<TKey, TValue>(Dictionary<TKey, ContextValueEntry> dic, TKey key, out ILazyValue<TValue> value)
         {
@@ -145,7 +146,7 @@ namespace Rhythm.Context
                 {
                     if (!entry.IsCreated)
                     {
-                        value = provider.Create(_context);
+                        value = (ILazyValue<TValue>)entry.Value;
                         dic[key] = new ContextValueEntry { IsCreated = true, Value = value };
                         return true;
                     }

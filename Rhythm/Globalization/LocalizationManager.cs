@@ -309,11 +309,11 @@ namespace Rhythm.Globalization
                                 {
                                     return first;
                                 }
-                                // Here prev is a shared instance, so this Parent write is seen by
-                                // all of its users.
+                                // The copy gets the first link; later links join the shared
+                                // bases, each to its own nearest translated base.
                                 prev.Parent = tempLocz;
+                                prev = tempLocz;
                             }
-                            prev = tempLocz;
                         }
                     }
                 }

@@ -125,6 +125,7 @@ namespace Rhythm.Tests
             Rhythm.Context.ContextDependencyManager.Default.Register<CoreTestComponent>(new CountingFactory(() => created++));
             using (var a = WorkContext.Create())
             using (var b = WorkContext.Create())
+            using (var c = WorkContext.Create())
             {
                 a.ServiceProvider.Set("key", 42);
                 a.ServiceProvider.Set(new Uri("http://a/"));
@@ -135,7 +136,23 @@ namespace Rhythm.Tests
                 Assert.Same(first, a.ServiceProvider.Get<CoreTestComponent>());
                 Assert.NotSame(first, b.ServiceProvider.Get<CoreTestComponent>());
                 Assert.Equal(2, created);
+
+                // A lazy value set on the context is kept over the factory.
+                var own = new CoreTestComponent();
+                c.ServiceProvider.SetContextValue(new DelegatedLazyValue<CoreTestComponent>(c, taken => { taken.Result = own; return true; }));
+                Assert.Same(own, c.ServiceProvider.Get<CoreTestComponent>());
             }
+        }
+
+        [Fact]
+        public void ListViewsAndPartitionsHoldOnlyTheirItems()
+        {
+            var view = new Rhythm.Collections.Specialized.PreAllocatedList<int>(new int[10], 4, 6);
+            view.Add(7);
+            view.Add(8);
+            Assert.Equal(2, view.Count);
+            Assert.Equal(new[] { 7, 8 }, view);
+            Assert.Empty(Rhythm.Threading.Tasks.ParallelUtility.GetPartitions(new List<int>()));
         }
 
         [Fact]

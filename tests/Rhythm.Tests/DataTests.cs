@@ -200,14 +200,22 @@ namespace ShopModule
         }
 
         [Fact]
-        public void AnEmptyLastRestrictionIsSkipped()
+        public void EmptyRestrictionsAreSkipped()
         {
-            SavePersons("trail-", ("a", 20, 1), ("b", 30, 1));
+            SavePersons("trail-", ("a", 20, 1), ("b", 30, 1), ("c", 40, 2));
+            SavePersons("untrail-", ("d", 50, 2));
             using (WorkContext.Create())
             {
                 IXQueryProvider<Person> repository = RepositoryManager.Default.Current.For<Person>();
                 var page = repository.PageOf(new[] { "Name", "Age" }, new[] { RestrictionType.LikeStart, RestrictionType.Ge }, new[] { "trail-", "" }, new[] { "And" }, new[] { "Age asc" }, 1, 10);
-                Assert.Equal(new[] { "trail-a", "trail-b" }, page.Items.Select(x => x.Name));
+                Assert.Equal(new[] { "trail-a", "trail-b", "trail-c" }, page.Items.Select(x => x.Name));
+                // The middle one is empty: the first and the last are still joined.
+                page = repository.PageOf(new[] { "Name", "Age", "Level" }, new[] { RestrictionType.LikeStart, RestrictionType.Ge, RestrictionType.Eq }, new[] { "trail-", "", "2" }, new[] { "And", "And" }, new[] { "Age asc" }, 1, 10);
+                Assert.Equal(new[] { "trail-c" }, page.Items.Select(x => x.Name));
+                page = repository.PageOf(new[] { "", "Name" }, new[] { RestrictionType.Eq, RestrictionType.LikeStart }, new[] { "x", "trail-" }, new[] { "And" }, new[] { "Age asc" }, 1, 10);
+                Assert.Equal(3, page.Items.Count());
+                page = repository.PageOf(new[] { "Age" }, new[] { RestrictionType.Eq }, new[] { "" }, new string[0], new[] { "Age asc" }, 1, 100);
+                Assert.Contains(page.Items, x => x.Name == "untrail-d");
             }
         }
 

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Threading.Tasks;
 using Rhythm.Globalization;
 using Xunit;
@@ -28,6 +30,10 @@ namespace LocaleModule
     {
     }
 
+    public class Welcomer : Greeter
+    {
+    }
+
     public static class LocaleStartupEventProcessor
     {
         // Answers /locale/hello with the Hello text in the request's culture.
@@ -46,6 +52,7 @@ namespace LocaleModule
             ["Resource/Localization/ja-JP/String/_Shared.json"] = "{ \"Items\": { \"Hello\": \"こんにちは\" } }",
             ["Resource/Localization/en-US/String/LocaleModule.Greeter.json"] = Welcome("Welcome"),
             ["Resource/Localization/zh-CN/String/LocaleModule.Greeter.json"] = Welcome("欢迎"),
+            ["Resource/Localization/en-US/String/LocaleModule.Welcomer.json"] = "{ \"Items\": { \"Bye\": \"Bye\" } }",
         };
 
         private static string Welcome(string text)
@@ -91,6 +98,14 @@ namespace LocaleModule
             Assert.Equal("你好", other.L(Culture.GetCulture("zh-CN"), "Hello"));
             // ja-JP has _Shared.json and no type file.
             Assert.Equal("こんにちは", greeter.L(Culture.GetCulture("ja-JP"), "Hello"));
+
+            // A type of an assembly without texts reaches both of its translated bases.
+            var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("LocaleDynamic"), AssemblyBuilderAccess.Run);
+            var puppy = assembly.DefineDynamicModule("LocaleDynamic").DefineType("Puppy", TypeAttributes.Public,
+                AppHost.ModuleType("LocaleModule", "LocaleModule.Welcomer")).CreateType();
+            var texts = LocalizationHelper.For(puppy);
+            Assert.Equal("Bye", texts.L(Culture.GetCulture("en-US"), "Bye"));
+            Assert.Equal("Welcome, Ann!", texts.L(Culture.GetCulture("en-US"), "Welcome", "Ann"));
         }
 
         [Fact]

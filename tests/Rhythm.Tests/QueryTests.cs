@@ -42,7 +42,7 @@ namespace Rhythm.Tests
                     Criterion("Age = ?", "not a number", typeof(int)),
                 },
                 Pagination = new Pagination(20, 10),
-                OrderBys = new List<OrderByDef> { new OrderByDef { Key = "Name", Direction = OrderDirection.Desc } }
+                OrderBys = new List<OrderByDef> { new OrderByDef { Key = "Name", Direction = OrderDirection.Desc }, new OrderByDef { Key = "Age" } }
             };
 
             var parsed = UT.ParseCriteria(def, null);
@@ -56,7 +56,7 @@ namespace Rhythm.Tests
             Assert.Equal("from Rhythm.Tests.Person _this", info.QueryString.From);
             Assert.Equal(" where Level = ? And (Age >= ?) And (Age <= ?) And (Name like ?)", Squeeze(info.QueryString.Where));
             Assert.Equal(new object[] { 3, 18, 65, "%bob%" }, info.Parameters);
-            Assert.Equal("order by Name desc", info.QueryString.OrderBy);
+            Assert.Equal("order by Name desc,Age asc", info.QueryString.OrderBy);
             Assert.Equal(20, info.Pagination.SkipCount);
             Assert.Equal(10, info.Pagination.TakeCount);
         }
@@ -76,6 +76,22 @@ namespace Rhythm.Tests
 
             Assert.Equal(" where (Name like ? Or (Level = ?)) and ((_this.Age >= ?))", Squeeze(info.QueryString.Where));
             Assert.Equal(new object[] { "%bob%", 1, 18 }, info.Parameters);
+        }
+
+        [Fact]
+        public void WhereItemsAddedOneByOneOrAsAGroupKeepTheirParameters()
+        {
+            var criteria = UT.Parse(new List<CriterionDef>
+            {
+                Criterion("Name like ?", "bob", typeof(string)),
+                Criterion("Level = ?", "1", typeof(int), JunctionType.Or),
+            });
+            Assert.Equal(2, UT.AddCriterionsNoGoup(new HqlWhereCollection(), criteria).Count);
+
+            var where = new HqlWhereCollection().And(new HqlWhere("group", (JunctionType?)null,
+                new List<HqlWhere> { new HqlWhere("Age = ?", (object)3), new HqlWhere("Level = ?", (object)4, JunctionType.Or) }));
+            Assert.Equal(" (Age = ? Or Level = ?) ", where.WhereClause);
+            Assert.Equal(new object[] { 3, 4 }, where.Parameters);
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace Rhythm.Collections.Specialized
 
         public bool IsReadOnly => false;
 
-        public int Count => GetCount();
+        public int Count => SpecializedListType == SpecializedListType.List ? GetCount() - startIndex : GetCount();
 
         public bool IsSynchronized => true;
 

@@ -132,10 +132,16 @@ namespace Rhythm.Data.Linq {
 				var sb = new StringBuilder(childrenWc.Count * 10);
 				sb.Append(" (");
 				sb.Append(childrenWc[0].WhereClause);
+				if(childrenWc[0].Parameters != null) {
+					this.parameters.AddRange(childrenWc[0].Parameters);
+				}
 				for(var i = 1; i < childrenWc.Count; i++) {
 					var h = childrenWc[i];
 					sb.Append(" " + ((JunctionType?)h.JunctionType ?? JunctionType.And).ToString() + " ");
 					sb.Append(h.WhereClause);
+					if(h.Parameters != null) {
+						this.parameters.AddRange(h.Parameters);
+					}
 				}
 
 				sb.Append(") ");

@@ -223,7 +223,7 @@ namespace Rhythm.Data.Linq {
             var strs = new string[os.Count];
             for(var i = 0; i < os.Count; i++) {
                 var e = os[i];
-                strs[i] = e.Key + (e.Direction == OrderDirection.Asc ? " asc" : " desc");
+                strs[i] = e.Key + (e.Direction == OrderDirection.Desc ? " desc" : " asc");
             }
             return strs;
         }
@@ -278,6 +278,7 @@ namespace Rhythm.Data.Linq {
                     var ps = new List<object>() { s.Value };
          
                     var hqlWhere = new HqlWhere(w, ps, s.JunctionType, null);
+                    r.Add(hqlWhere);
                     switch(s.JunctionType) {
                         case JunctionType.And:
                             wc.And(hqlWhere); 

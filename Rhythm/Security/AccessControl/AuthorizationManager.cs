@@ -150,9 +150,8 @@ namespace Rhythm.Security.AccessControl
 				if(itm.ResourceConstraintType.IsAssignableFrom(type))
 				{
 
-					// This cast assumes the handler was registered for TResource exactly; a
-					// handler registered for a base type fails the cast, because the interface is
-					// not variant here.
+					// The interface is contravariant in the constraint, so a handler registered for
+					// a base type passes this cast for a reference-type resource.
 					var handler = (IAuthorizationHandler<TResource,TAuthorization>)itm.handler;
 
 					// Get the local result

@@ -17,6 +17,9 @@ namespace Rhythm.Threading.Tasks
         public static IList<IEnumerator<TItem>> GetPartitions<TItem>(IList<TItem> items, int? partitionCount = null) 
         {
             int itemCount = items.Count();
+            // With no items there are no partitions, as PartitionExecute starts no tasks.
+            if (itemCount == 0)
+                return new List<IEnumerator<TItem>>();
             int processorCount = System.Environment.ProcessorCount;
             int count = partitionCount ?? ((itemCount > processorCount) ? processorCount : itemCount);
             return Partitioner.Create<TItem>(items).GetPartitions(count);
